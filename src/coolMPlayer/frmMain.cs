@@ -116,7 +116,7 @@ namespace coolMPlayer
 
         private void mpv_eSecondsChanged(MPlayer mpv, int sNew, int sOld)
         {
-            if (VideoPlayerHelper.current.UI == VideoPlayerHelper.uiVisible.播放器Loading || VideoPlayerHelper.current.UI == VideoPlayerHelper.uiVisible.播放器Init)
+            if (VideoPlayerHelper.current.UI == VideoPlayerHelper.uiVisible.播放器Loading || VideoPlayerHelper.current.UI == VideoPlayerHelper.uiVisible.播放器)
                 if (!this.videoPanel.Visible)
                     setVisibleUI(VideoPlayerHelper.uiVisible.播放器, false);
 
@@ -567,7 +567,7 @@ namespace coolMPlayer
                                 string bakFileFullName = (ltTempFolder.Count == 1 ? ltTempFolder[0] : ltTempFolder[1]) + bakid + ".dalsatec";
                                 File.Copy(url, bakFileFullName, true);
 
-                                if (!VideoPlayerHelper.isPzj)
+                                if (!VideoPlayerHelper.isSelleria)
                                     File.Delete(url);
 
                                 open(bakFileFullName, false);
@@ -966,7 +966,7 @@ namespace coolMPlayer
                     }
                     #endregion
 
-                    this.setVideoControlEnable(ui == VideoPlayerHelper.uiVisible.播放器Init && Info.HasVideo && Info.PlayState != PlayStates.Stopped);
+                    this.setVideoControlEnable(ui == VideoPlayerHelper.uiVisible.播放器 && Info.HasVideo && Info.PlayState != PlayStates.Stopped);
                     switch (ui)
                     {
                         #region 首页
@@ -1328,7 +1328,7 @@ namespace coolMPlayer
             {
                 if (isFirstRun)
                 {
-                    string is233 = cStatic.GetHtmlSrcByUrl("http://192.168.1.189/search/UserCenter/task/bfq/netTest.aspx", "_是否233内网.txt", 1440d);
+                    string is233 = cStatic.GetHtmlSrcByUrl(config.currentConfig.appSettings("netTestUrl", "http://192.168.1.189/search/UserCenter/task/bfq/netTest.aspx"), "_是否233内网.txt", 1440d);
                     VideoPlayerHelper.is233局域网用户 = cStatic.GetValueFromJsonAs<bool>(is233, "is233", false);
                     isFirstRun = false;
                 }
@@ -1338,7 +1338,7 @@ namespace coolMPlayer
 
             #region 【第2步】生成班级节点树
             if (!VideoPlayerHelper.hasReg)
-                VideoPlayerHelper.UploadInfo(VideoPlayerHelper.argServer.upInfo, true, true, new UploadValuesCompletedEventHandler((sender1, e1) =>
+                VideoPlayerHelper.UploadInfo(VideoPlayerHelper.argServer.regChk, true, true, new UploadValuesCompletedEventHandler((sender1, e1) =>
                 {
                     try
                     {

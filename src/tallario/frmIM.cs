@@ -126,7 +126,7 @@ namespace coolMPlayer
                 if (Info.LoginToken != null)
                     VideoPlayerHelper.dbSet(VideoPlayerHelper.enumRap.用户联系方式, this.txtLink.Text.Trim(), Info.LoginToken);
 
-                Exception err = VideoPlayerHelper.UploadInfo(VideoPlayerHelper.argServer.m, false, false, delegate(object sender1, UploadValuesCompletedEventArgs e1)
+                Exception err = VideoPlayerHelper.UploadInfo(VideoPlayerHelper.argServer.toSelleria, false, false, delegate(object sender1, UploadValuesCompletedEventArgs e1)
                 {
                     if (e1 != null && !e1.Cancelled && e1.Error == null)
                     {

@@ -34,7 +34,7 @@ namespace coolMPlayer
         private static RaptorDBString _db;
 
         #region ====static method====
-        internal static string GetVideoJson(long videoID, int toplay)
+        internal static string GetVideoJson(long videoID, int toplay = 0)
         {
             string json = null;
             VideoInfo cSP = null;
@@ -149,7 +149,7 @@ namespace coolMPlayer
         #region ==UI==
         internal static string cssImgPath = AppDomain.CurrentDomain.BaseDirectory.Replace(@"\", "/") + @"template/";
         internal static readonly string htmlVideoList = Properties.Resources.template.Replace(@"<$$cssImgPath$$>", cssImgPath);
-        internal static readonly Uri UriIndex = new Uri("file:///" + (AppDomain.CurrentDomain.BaseDirectory.Replace(@"\", "/") + @"template/elrivio_index.html"), UriKind.Absolute);
+        internal static readonly Uri UriIndex = new Uri(new Uri(AppDomain.CurrentDomain.BaseDirectory), @"template/elrivio_index.html");
         internal static string GetHtmlMsg(string msg, bool canBack, string msgType)
         {
             bool withType = !cStatic.IsNullOrWhiteSpace(msgType);
@@ -265,7 +265,7 @@ namespace coolMPlayer
         }
 
         internal static bool is233局域网用户 = false;
-        internal static bool Login(string username, string pwd, bool allowLiXian, string openUrl = null)
+        internal static bool Login(string username, string pwd, bool allowLiXian = true, string openUrl = null)
         {
             #region ==打开指定url与离线状态==
             if (!cStatic.IsNullOrWhiteSpace(openUrl))
