@@ -91,7 +91,7 @@ namespace coolMPlayer
             db.Set(cStatic.IsNullOrWhiteSpace(rapKey) ? k.ToString() : rapKey + "_" + k.ToString(), value);
         }
 
-        internal static T dbGet<T>(enumRap k, T defaultValue, object rapKey = null)
+        internal static T dbGet<T>(enumRap k, T defaultValue = default(T), object rapKey = null)
         {
             return db.Get<T>(cStatic.IsNullOrWhiteSpace(rapKey) ? k.ToString() : rapKey + "_" + k.ToString(), defaultValue);
         }
@@ -360,7 +360,7 @@ namespace coolMPlayer
         #endregion
         #endregion
 
-        internal static Exception UploadInfo(VideoPlayerHelper.argServer act, bool needUserName, bool withHdVal, UploadValuesCompletedEventHandler uploadValuesCompleted, params object[] nameAndValues)
+        internal static Exception UploadInfo(VideoPlayerHelper.argServer act, bool needUserName, bool withHdVal, UploadValuesCompletedEventHandler uploadValuesCompleted = null, params object[] nameAndValues)
         {
             try
             {
