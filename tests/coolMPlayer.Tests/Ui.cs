@@ -27,8 +27,8 @@ namespace coolMPlayer.Tests
             t.SetApartmentState(ApartmentState.STA);
             t.IsBackground = true;
             t.Start();
-            Answer(DialogResult.No, 60, "欢迎使用233网校播放器，本版更新日志：");
-            ready.WaitOne(60000);
+            for (var end = DateTime.Now.AddSeconds(60); !ready.WaitOne(200) && DateTime.Now < end; )
+                Answer(DialogResult.No, 0, "欢迎使用233网校播放器，本版更新日志：");   // the tips dialog of the first starts
             Main = main;
         }
 
@@ -46,10 +46,10 @@ namespace coolMPlayer.Tests
         /// <summary> Waits for a MessageBoxEx (with that caption, if given), presses the button of the answer, returns "caption|message". </summary>
         public static string Answer(DialogResult answer, int seconds = 20, string caption = null)
         {
-            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
+            for (var end = DateTime.Now.AddSeconds(seconds); ; Thread.Sleep(100))
             {
                 var box = Application.OpenForms.OfType<MessageBoxEx>().FirstOrDefault(b => caption == null || b.Text == caption);
-                if (box == null) continue;
+                if (box == null) { if (DateTime.Now > end) break; continue; }
                 string text = null;
                 box.Invoke(new Action(() =>
                 {
