@@ -101,7 +101,7 @@ namespace Microsoft.VisualBasic.ApplicationServices
         private static int InstancePort()
         {
             uint h = 2166136261;
-            foreach (byte b in Encoding.UTF8.GetBytes(AppDomain.CurrentDomain.BaseDirectory + "|" + Environment.UserName))
+            foreach (byte b in Encoding.UTF8.GetBytes(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\') + "|" + Environment.UserName))
                 h = (h ^ b) * 16777619;
             return 20000 + (int)(h % 40000);
         }
