@@ -291,8 +291,8 @@ namespace coolMPlayer
                     if (!cStatic.IsNullOrWhiteSpace(remoteHardwareCode) && remoteHardwareCode != pcInfo.HardwareCode)
                     {
                         #region 注销当前帐号
-                        browserMsg(string.Format("账号在另一电脑【机器码:{0}】登录，您被迫下线！请注意账号安全！", remoteHardwareCode), false);
                         winInvoker.Invoke(this, login, false, false, 0);
+                        browserMsg(string.Format("账号在另一电脑【机器码:{0}】登录，您被迫下线！请注意账号安全！", remoteHardwareCode), false);
                         #endregion
                     }
                 }

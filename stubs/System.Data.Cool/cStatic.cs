@@ -221,8 +221,9 @@ namespace System.Data.Cool.Coding
 
         static DateTime onlineAt = DateTime.MinValue;
         static bool online;
+        static string onlineUrl;
 
-        /// <summary> Whether the course server answers an HTTP request (within 3 s; remembered 5 s). </summary>
+        /// <summary> Whether the course server answers an HTTP request (within 3 s; remembered 5 s for the same ServerUrl). </summary>
         public static bool IsOnline
         {
             get
@@ -230,10 +231,12 @@ namespace System.Data.Cool.Coding
                 if (IsNetworkOff) return false;
                 lock (onlineLock)
                 {
-                    if ((DateTime.UtcNow - onlineAt).TotalSeconds < 5) return online;
+                    string root = GetServerUrl(null);
+                    if ((DateTime.UtcNow - onlineAt).TotalSeconds < 5 && root == onlineUrl) return online;
+                    onlineUrl = root;
                     try
                     {
-                        HttpWebRequest rq = (HttpWebRequest)WebRequest.Create(GetServerUrl(null));
+                        HttpWebRequest rq = (HttpWebRequest)WebRequest.Create(root);
                         rq.Timeout = rq.ReadWriteTimeout = 3000;
                         using (rq.GetResponse()) online = true;
                     }
@@ -303,10 +306,11 @@ namespace System.Data.Cool.Coding
         #region timer
         static Action<ulong, DateTime> onTimer;
         static System.Threading.Timer timer;
+        static SynchronizationContext timerContext;
         static long ticks;
         static int busy;
 
-        /// <summary> Raised every "TimerInterval" seconds (default 60) with the tick number from 1. </summary>
+        /// <summary> Raised every "TimerInterval" seconds (default 60) with the tick number from 1, on the thread of the first subscriber (a form's UI thread). </summary>
         public static event Action<ulong, DateTime> OnTimer
         {
             add
@@ -316,6 +320,7 @@ namespace System.Data.Cool.Coding
                     onTimer += value;
                     if (timer == null)
                     {
+                        timerContext = SynchronizationContext.Current;
                         int ms = Math.Max(1, config.currentConfig.appSettings("TimerInterval", 60)) * 1000;
                         timer = new System.Threading.Timer(Tick, null, ms, ms);
                     }
@@ -328,6 +333,13 @@ namespace System.Data.Cool.Coding
         {
             ulong index = (ulong)Interlocked.Increment(ref ticks);
             if (Interlocked.Exchange(ref busy, 1) == 1) return;
+            SynchronizationContext c = timerContext;
+            try { if (c != null) c.Post(s => RaiseTimer(index), null); else RaiseTimer(index); }
+            catch (Exception ex) { busy = 0; logEx(ex); }   // the subscriber's UI thread has ended
+        }
+
+        static void RaiseTimer(ulong index)
+        {
             try { Action<ulong, DateTime> h = onTimer; if (h != null) h(index, DateTime.Now); }
             catch (Exception ex) { logEx(ex); }
             finally { busy = 0; }
