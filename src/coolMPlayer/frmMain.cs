@@ -687,8 +687,7 @@ namespace coolMPlayer
                         if (act != null && act.Length > 0)
                         {
                             if (act.Contains(";OpenUrl;"))
-                                try { Process.Start(Url); }
-                                catch { }
+                                SystemBrowser.Open(Url);
                             if (act.Contains(";ClearCache;"))
                             {
                                 清理缓存ToolStripMenuItem_Click(null, null);
@@ -1312,7 +1311,7 @@ namespace coolMPlayer
         /// <summary> 在Web中注册 </summary>
         private void 注册ToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Process.Start("http://learn.school.example/search/register/");
+            SystemBrowser.Open("http://learn.school.example/search/register/");
         }
 
         #region BW_DoWork：构建节点树

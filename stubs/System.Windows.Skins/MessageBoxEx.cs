@@ -33,7 +33,10 @@ namespace System.Windows.Skins.Forms
             message = new Label { Text = text ?? "", AutoSize = true, MaximumSize = new Size(460, 0), ForeColor = ThemeManager.TextColor,
                 BackColor = Color.Transparent, UseMnemonic = false, Location = new Point(left, top) };
             Controls.Add(message);
-            Size textSize = message.PreferredSize;
+            // Mono's AutoSize label keeps one line's height under MaximumSize: size it to the wrapped text (long words broken) itself
+            Size textSize = TextRenderer.MeasureText(message.Text, message.Font, new Size(460, 0), TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix);
+            message.AutoSize = false;
+            message.Size = textSize;
 
             buttons = ButtonsOf(kind).Select(a => new ButtonEx { Text = a.Item1, DialogResult = a.Item2, Size = new Size(75, 26) }).ToArray<Button>();
             int index = def == MessageBoxDefaultButton.Button3 ? 2 : def == MessageBoxDefaultButton.Button2 ? 1 : 0;
