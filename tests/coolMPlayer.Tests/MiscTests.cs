@@ -266,6 +266,151 @@ namespace coolMPlayer.Tests
             }
         }
 
+        /// <summary> The top-level windows of another X client (a started copy of the program), as a window manager sees them: by title, closed with WM_DELETE_WINDOW, typed into. </summary>
+        static class X
+        {
+            const string L = "libX11.so.6";
+            [DllImport(L)] static extern IntPtr XOpenDisplay(IntPtr name);
+            [DllImport(L)] static extern int XCloseDisplay(IntPtr d);
+            [DllImport(L)] static extern IntPtr XDefaultRootWindow(IntPtr d);
+            [DllImport(L)] static extern int XQueryTree(IntPtr d, IntPtr w, out IntPtr root, out IntPtr parent, out IntPtr children, out int n);
+            [DllImport(L)] static extern int XFree(IntPtr p);
+            [DllImport(L)] static extern IntPtr XInternAtom(IntPtr d, string name, bool onlyIfExists);
+            [DllImport(L)] static extern int XGetWindowProperty(IntPtr d, IntPtr w, IntPtr prop, IntPtr offset, IntPtr length, bool delete, IntPtr type, out IntPtr actualType, out int format, out IntPtr n, out IntPtr after, out IntPtr data);
+            [DllImport(L)] static extern int XSendEvent(IntPtr d, IntPtr w, bool propagate, IntPtr mask, byte[] ev);
+            [DllImport(L)] static extern int XFlush(IntPtr d);
+            [DllImport(L)] static extern IntPtr XStringToKeysym(string s);
+            [DllImport(L)] static extern byte XKeysymToKeycode(IntPtr d, IntPtr keysym);
+            static readonly long own = Ui.Do(() => (long)Ui.Main.Handle) & ~0x1FFFFFL;   // X client resource base
+
+            static T With<T>(Func<IntPtr, T> f) { IntPtr d = XOpenDisplay(IntPtr.Zero); try { return f(d); } finally { XCloseDisplay(d); } }
+
+            public static IntPtr Find(Func<string, bool> title, int seconds = 20)
+            {
+                IntPtr found = IntPtr.Zero;
+                Wait(() => (found = With(d =>
+                {
+                    IntPtr r, p, c; int n;
+                    XQueryTree(d, XDefaultRootWindow(d), out r, out p, out c, out n);
+                    var ws = new IntPtr[n]; if (n > 0) { Marshal.Copy(c, ws, 0, n); XFree(c); }
+                    return ws.Where(w => ((long)w & ~0x1FFFFFL) != own).FirstOrDefault(w => title(Name(d, w)));
+                })) != IntPtr.Zero, seconds);
+                return found;
+            }
+
+            static string Name(IntPtr d, IntPtr w)
+            {
+                IntPtr t, n, after, data; int f;
+                if (XGetWindowProperty(d, w, XInternAtom(d, "_NET_WM_NAME", false), IntPtr.Zero, (IntPtr)1024, false, IntPtr.Zero, out t, out f, out n, out after, out data) != 0 || data == IntPtr.Zero) return "";
+                var b = new byte[(int)n]; Marshal.Copy(data, b, 0, b.Length); XFree(data);
+                return Encoding.UTF8.GetString(b);
+            }
+
+            static void Send(IntPtr d, IntPtr w, long mask, params object[] at)   // offset, value pairs into an XEvent
+            {
+                var ev = new byte[192];
+                for (int i = 0; i < at.Length; i += 2)
+                    (at[i + 1] is long ? BitConverter.GetBytes((long)at[i + 1]) : BitConverter.GetBytes((int)at[i + 1])).CopyTo(ev, (int)at[i]);
+                XSendEvent(d, w, true, (IntPtr)mask, ev); XFlush(d);
+            }
+
+            public static void Close(IntPtr w) { With(d => { Send(d, w, 0, 0, 33, 32, (long)w, 40, (long)XInternAtom(d, "WM_PROTOCOLS", false), 48, 32, 56, (long)XInternAtom(d, "WM_DELETE_WINDOW", false)); return 0; }); }
+
+            public static void Keys(IntPtr w, params string[] keys)
+            {
+                With(d => { foreach (string k in keys) foreach (int type in new[] { 2, 3 }) Send(d, w, 3, 0, type, 32, (long)w, 40, (long)XDefaultRootWindow(d), 84, (int)XKeysymToKeycode(d, XStringToKeysym(k)), 88, 1); return 0; });
+            }
+        }
+
+        /// <summary> A copy of the built program in its own folder (its own settings and single instance), run with its own temp folder. </summary>
+        sealed class Copy : IDisposable
+        {
+            public readonly string Dir = Tmp("install"), TempDir = Tmp("temp");
+            public readonly config Config;
+            public Copy()
+            {
+                string from = AppDomain.CurrentDomain.BaseDirectory;
+                foreach (string f in Directory.GetFiles(from).Where(f => !Path.GetFileName(f).StartsWith("xunit") && !Path.GetFileName(f).Contains(".Tests"))) File.Copy(f, Path.Combine(Dir, Path.GetFileName(f)));
+                Directory.CreateDirectory(Path.Combine(Dir, "template"));
+                foreach (string f in Directory.GetFiles(Path.Combine(from, "template"))) File.Copy(f, Path.Combine(Dir, "template", Path.GetFileName(f)));
+                Config = new config(Path.Combine(Dir, "coolMPlayer.exe.config"));
+            }
+            public Process Start(bool tips, params string[] args)
+            {
+                var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Dir, "coolMPlayer.exe") + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\""))) { UseShellExecute = false };
+                psi.EnvironmentVariables["TMPDIR"] = TempDir;
+                var p = Process.Start(psi);
+                if (tips) X.Close(X.Find(t => t == "欢迎使用233网校播放器，本版更新日志："));   // the tips of the first starts: "no"
+                return p;
+            }
+            public void Dispose() { Directory.Delete(Dir, true); Directory.Delete(TempDir, true); }
+        }
+
+        /// <summary> The mpv processes a process started. </summary>
+        static string[] PlayersOf(Process p)
+        {
+            return Process.GetProcessesByName("mpv").Select(m => m.Id).Where(id =>
+            {
+                try { return File.ReadAllLines("/proc/" + id + "/status").Any(l => l == "PPid:\t" + p.Id); } catch { return false; }
+            }).Select(id => { try { return File.ReadAllText("/proc/" + id + "/cmdline").Replace('\0', ' '); } catch { return ""; } }).Where(c => c != "").ToArray();
+        }
+
+        [Fact]
+        public void ClosingAsksThenSavesTheVolumeEndsThePlayerAndTheNextStartUsesIt()
+        {
+            using (var copy = new Copy())
+            {
+                copy.Config.appSettingsDelete("Volume");
+                copy.Config.appSettingsDelete("autoLogin");
+                Process p = copy.Start(true, Ui.Clip);
+                try
+                {
+                    Assert.True(Wait(() => PlayersOf(p).Any(c => c.Contains("--volume=67 "))));
+                    IntPtr main = X.Find(t => t == "clip");
+                    X.Close(main);   // the player shown: back to the browser pane, not closed
+                    Assert.Equal(IntPtr.Zero, X.Find(t => t == "请注意…", 2));
+                    X.Close(main);
+                    X.Close(X.Find(t => t == "请注意…"));   // "no"
+                    Thread.Sleep(1000);
+                    Assert.False(p.HasExited);
+                    Assert.NotEmpty(PlayersOf(p));
+                    X.Close(main);
+                    X.Keys(X.Find(t => t == "请注意…"), "Tab", "space");   // "yes"
+                    Assert.True(p.WaitForExit(15000));
+                    Assert.Empty(PlayersOf(p));
+                    Assert.Equal("67", copy.Config.appSettings("Volume"));
+                    copy.Config.appSettingsAddOrUpdate("Volume", "35");   // as a closing with the volume at 35 leaves it
+                    p = copy.Start(true, Ui.Clip);
+                    Assert.True(Wait(() => PlayersOf(p).Any(c => c.Contains("--volume=35 "))));
+                }
+                finally { if (!p.HasExited) p.Kill(); p.WaitForExit(); }
+            }
+        }
+
+        [Fact]
+        public void BlacklistSetByTheServerStopsPlaybackWithItsMessage()
+        {
+            string cmd = "{\"u\":\"*\",\"hdcode\":\"*\",\"v\":\"*\",\"act\":\";SetRap;\",\"K\":\"isBlacklist\",\"V\":\"true\"}";
+            using (var server = new OwnServer("{\"commands\":{\"wa1\":" + cmd + "}}", false))
+            using (var copy = new Copy())
+            {
+                copy.Config.appSettingsAddOrUpdate("ServerUrl", server.Url);
+                new RaptorDB.RaptorDBString(Path.Combine(copy.TempDir, "233wx", "bfqCfg2"), true).Set(valConst.assemblyDateTimeStr + "_提示启动信息的次数", 10);   // tips answered "yes" before
+                Process p = copy.Start(false, Ui.Clip);
+                try
+                {
+                    IntPtr box = X.Find(t => t == "233网校播放器 [客服热线：4000-000-000]");
+                    Assert.NotEqual(IntPtr.Zero, box);
+                    Assert.Empty(PlayersOf(p));
+                    X.Close(box);
+                    Assert.True(p.WaitForExit(15000));
+                    Assert.Empty(PlayersOf(p));
+                    Assert.Contains("[\"isBlacklist\",\"true\"]", File.ReadAllText(Path.Combine(copy.TempDir, "233wx", "bfqCfg2")));
+                }
+                finally { if (!p.HasExited) p.Kill(); p.WaitForExit(); }
+            }
+        }
+
         [Fact]
         public void StartTipsShowAtMostFiveTimesYesStopsThemAndAuthorPartsStayHidden()
         {
