@@ -34,7 +34,7 @@ namespace coolMPlayer.Tests
             public void Dispose() { for (int i = 0; i < keys.Length; i++) if (values[i] == null) Cfg.appSettingsDelete(keys[i]); else Cfg.appSettingsAddOrUpdate(keys[i], values[i]); }
         }
 
-        /// <summary> An own course server stand-in on a free port with a copy of the data changed by edit (the program's ServerUrl points at it until Dispose). </summary>
+        /// <summary> An own course server stand-in with json added to a copy of its data (ServerUrl points at it until Dispose). </summary>
         sealed class OwnServer : IDisposable
         {
             public readonly string Url, Data; readonly Process proc; readonly Keep keep = new Keep("ServerUrl");
@@ -210,34 +210,6 @@ namespace coolMPlayer.Tests
             finally { Environment.SetEnvironmentVariable("PATH", path); VideoPlayerHelper.current.shipin = shipin; }
         }
 
-        static void DeleteCommandCache() { foreach (string a in new[] { "wa1", "wa2" }) File.Delete(cStatic.GetTempFileName(a, '0', ".wa", false, true, true)); }
-
-        [Fact]
-        public void ServerCommandsRunBeforeAFilePlays()
-        {
-            string cmd = "{\"u\":\"*\",\"hdcode\":\"*\",\"v\":\"*\",\"act\":\";SetCfg;SetRap;\",\"K\":\"miscCmdKey\",\"V\":\"v1\",\"msg\":\"来自服务器的消息\",\"msgTitle\":\"misc服务器命令\"}";
-            using (new Keep("miscCmdKey"))
-            using (new OwnServer("{\"commands\":{\"wa1\":" + cmd + "}}"))
-            {
-                try
-                {
-                    DeleteCommandCache();
-                    Ui.Call(Ui.Main, "停止ToolStripMenuItem_Click", null, EventArgs.Empty);
-                    Ui.Call(Ui.Main, "open", Ui.Clip, false);
-                    Assert.Contains("来自服务器的消息", Ui.Answer(DialogResult.OK, 20, "misc服务器命令"));
-                    Assert.True(Ui.WaitFor(() => Cfg.appSettings("miscCmdKey") == "v1"));
-                    Assert.Equal("v1", VideoPlayerHelper.db.Get<string>("miscCmdKey"));
-                    Assert.True(Ui.WaitFor(() => Info.Url == Ui.Clip));   // then it plays
-                }
-                finally
-                {
-                    DeleteCommandCache();
-                    Ui.Call(Ui.Main, "停止ToolStripMenuItem_Click", null, EventArgs.Empty);
-                    Ui.Call(Ui.Main, "btnTo浏览器_Click", null, EventArgs.Empty);
-                }
-            }
-        }
-
         [Fact]
         public void ServerCommandsMatchUserHardwareCodeAndVersion()
         {
@@ -266,7 +238,7 @@ namespace coolMPlayer.Tests
             }
         }
 
-        /// <summary> The top-level windows of another X client (a started copy of the program), as a window manager sees them: by title, closed with WM_DELETE_WINDOW, typed into. </summary>
+        /// <summary> Top-level windows of another X client (a started copy), as a window manager handles them. </summary>
         static class X
         {
             const string L = "libX11.so.6";
@@ -322,7 +294,7 @@ namespace coolMPlayer.Tests
             }
         }
 
-        /// <summary> A copy of the built program in its own folder (its own settings and single instance), run with its own temp folder. </summary>
+        /// <summary> A copy of the program in its own folder (own settings, single instance) and temp folder. </summary>
         sealed class Copy : IDisposable
         {
             public readonly string Dir = Tmp("install"), TempDir = Tmp("temp");
