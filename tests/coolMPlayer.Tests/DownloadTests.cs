@@ -30,6 +30,7 @@ namespace coolMPlayer.Tests
             VideoPlayerHelper.videoServerIndex = serverIndex;
             Ui.Do(() => { if (Info.PlayState == PlayStates.Playing || Info.PlayState == PlayStates.Paused) Ui.Get<MPlayer>(Ui.Main, "mpv").Stop(); });
             Ui.Call(Ui.Main, "btnTo浏览器_Click", null, EventArgs.Empty);
+            Ui.Call(Ui.Main, "导航到免费视听选择页面ToolStripMenuItem_Click", null, EventArgs.Empty);     // 选择考试
             jEn.EnLast(true);       // the decrypted copy of a played download
             foreach (long id in new[] { Free1, Free2 }) File.Delete(Saved(id));
         }
