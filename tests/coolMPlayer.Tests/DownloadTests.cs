@@ -145,6 +145,8 @@ namespace coolMPlayer.Tests
             Assert.NotNull(Ui.Answer(DialogResult.Yes, 10, "友情提示！"));
             Assert.True(Ui.WaitFor(() => Done(Free2)));
             Assert.Equal(Subject2, cStatic.GetValueFromJson(jEn.DeHeadInfo(file), "Subject"));
+            Ui.Click("刷新当前班级ToolStripMenuItem");
+            Assert.True(Ui.WaitFor(() => Page.Contains("gL(" + Free2 + ",'sc')")));
 
             Link(Free2, "sc");
             Assert.Contains("立即删除该离线视频？", Ui.Answer(DialogResult.Yes, 10, "请确认操作！"));
