@@ -9,11 +9,8 @@ namespace coolMPlayer.Tests
         public void MainWindowShowsIndexPageAndSignInNode()
         {
             Assert.NotNull(Ui.Main);
-            var browser = Ui.Get<ExtendedWebBrowser2.ExtendedWebBrowser>(Ui.Main, "browser");
-            Assert.True(Ui.WaitFor(() => browser.Url == VideoPlayerHelper.UriIndex));
-            Assert.True(Ui.Do(() => browser.DocumentText.Contains("classid")));
-            var tree = Ui.Get<TreeView>(Ui.Main, "tvNav");
-            Assert.Equal("请先登录…", Ui.Do(() => tree.Nodes[0].Text));
+            Assert.Equal(System.IO.File.ReadAllText(VideoPlayerHelper.UriIndex.LocalPath), Ui.StartPage);
+            Assert.Equal("请先登录…", Ui.StartNode);
             Assert.True(Ui.Do(() => Ui.Main.Visible && Ui.Get<MenuStrip>(Ui.Main, "menuTop").Visible));
         }
 

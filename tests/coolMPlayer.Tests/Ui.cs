@@ -21,7 +21,12 @@ namespace coolMPlayer.Tests
             var t = new Thread(() =>
             {
                 main = new frmMain(0);
-                main.Shown += (s, e) => ready.Set();
+                main.Shown += (s, e) =>
+                {
+                    StartNode = ((TreeView)main.Controls.Find("tvNav", true)[0]).Nodes[0].Text;
+                    StartPage = ((ExtendedWebBrowser2.ExtendedWebBrowser)main.Controls.Find("browser", true)[0]).DocumentText;
+                    ready.Set();
+                };
                 new VideoPlayerHelper.SingleInstanceApplicationWrapper(main).Run(new string[0]);
             });
             t.SetApartmentState(ApartmentState.STA);
@@ -31,6 +36,9 @@ namespace coolMPlayer.Tests
                 Answer(DialogResult.No, 0, "欢迎使用233网校播放器，本版更新日志：");   // the tips dialog of the first starts
             Main = main;
         }
+
+        /// <summary> What the window showed once it had started: the first tree node and the browser page. </summary>
+        public static string StartNode, StartPage;
 
         public static T Do<T>(Func<T> f) { return (T)Main.Invoke(f); }
         public static void Do(Action a) { Main.Invoke(a); }
