@@ -63,6 +63,10 @@ class Store:
                     json.dump(self.messages, f, ensure_ascii=False, indent=1)
 
 
+class NotFound(Exception):
+    """What the data doesn't hold (an unknown free-trial exam): answered 404 with its message."""
+
+
 # ---- views computed from the data ----
 def user_by_name(d, name):
     name = (name or "").strip().lower()
@@ -151,7 +155,9 @@ def answer(store, act, q):
             u = user_by_token(d, g("u"))
             return bj_list(d, [(p["MyClassID"], p.get("dtBegin", ""), p.get("yxq", "")) for p in (u or {}).get("classes", [])])
         ex = next((e for e in d.get("exams", []) if e["ClassID"] == num(g("ClassID"), -1)), None)
-        return bj_list(d, [(i, ex.get("dtBegin", ""), ex.get("yxq", "")) for i in ex["classes"]] if ex else [])
+        if not ex:
+            raise NotFound("没有 ClassID 为 %s 的免费体验考试" % g("ClassID"))
+        return bj_list(d, [(i, ex.get("dtBegin", ""), ex.get("yxq", "")) for i in ex["classes"]])
     if act == "ls":
         return [{"tID": t["tID"], "Teacher": t["Teacher"]} for t in d.get("teachers", [])]
     if act == "bjv":
@@ -230,6 +236,8 @@ class Handler(BaseHTTPRequestHandler):
             if m and any(urlsplit(v.get("Url", "")).path.rsplit("/", 1)[0] == "/f4v/" + m.group(1) for v in d.get("videos", [])):
                 return self.send_clip()
             self.send(404, {"S": 0, "msg": "not found"})
+        except NotFound as e:
+            self.send(404, {"S": 0, "msg": str(e)})
         except Exception as e:  # data file unreadable and the like
             self.send(500, {"S": 0, "msg": "%s: %s" % (type(e).__name__, e)})
 

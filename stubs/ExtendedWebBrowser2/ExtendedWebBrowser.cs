@@ -63,7 +63,12 @@ namespace ExtendedWebBrowser2
         public ExtendedWebBrowser()
         {
             view = new PageView { Dock = DockStyle.Fill, AllowDrop = true };
-            view.MouseDown += (s, e) => active = view.At(e.Location);   // a right click then opens ContextMenuStrip on this element
+            view.MouseDown += (s, e) =>
+            {
+                active = view.At(e.Location);   // a right click then opens ContextMenuStrip on this element
+                Match m = active == null || e.Button != MouseButtons.Right ? Match.Empty : reGL.Match(active.Get("oncontextmenu"));
+                if (m.Success) GoGL(m);         // the element's oncontextmenu="gL(id,'act')"
+            };
             view.MouseClick += (s, e) => { El el = view.At(e.Location); if (el != null && e.Button == MouseButtons.Left) Follow(el); };
             view.DragEnter += (s, e) => e.Effect = e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
             view.DragDrop += (s, e) =>
@@ -97,6 +102,14 @@ namespace ExtendedWebBrowser2
         {
             get { return html; }
             set { Go(Blank, -1, value ?? string.Empty); }
+        }
+
+        /// <summary> Mono's Control calls Refresh() when the control is shown or enabled (a modal dialog closes): only redraw,
+        /// since Mono's WebBrowser.Refresh would drop the document that Document.ActiveElement reads. </summary>
+        public override void Refresh()
+        {
+            Invalidate(true);
+            Update();
         }
 
         public new bool CanGoBack { get { return index > 0; } }
@@ -250,7 +263,7 @@ namespace ExtendedWebBrowser2
             if (t.Length > 0) items.Add(new KeyValuePair<string, El>(t, link));
         }
 
-        /// <summary> A click on a link: the page's gL(id, act) goes to ?i=id&amp;a=act of this page, history.back()/forward() move in the history,
+        /// <summary> A click on a link: the page's gL(id, act) (and a right click's oncontextmenu gL) goes to ?i=id&amp;a=act of this page, history.back()/forward() move in the history,
         /// an href goes there (a target other than _self asks StartNewWindow first). </summary>
         private void Follow(El el)
         {
@@ -258,13 +271,15 @@ namespace ExtendedWebBrowser2
             string onclick = el.Get("onclick"), href = el.Get("href"), target = el.Get("target");
             Match m = reGL.Match(onclick);
             Uri u;
-            if (m.Success) Go(new Uri(url, "?i=" + m.Groups[1].Value + "&a=" + m.Groups[2].Value), -1, null);
+            if (m.Success) GoGL(m);
             else if (onclick.Contains("history.back()")) GoBack();
             else if (onclick.Contains("history.forward()")) GoForward();
             else if (href.Length > 0 && !href.StartsWith("#") && !href.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase)
                 && Uri.TryCreate(url, href, out u) && (target.Length == 0 || target == "_self" || Raise(StartNewWindow, u)))
                 Go(u, -1, null);
         }
+
+        private void GoGL(Match gL) { Go(new Uri(url, "?i=" + gL.Groups[1].Value + "&a=" + gL.Groups[2].Value), -1, null); }
 
         /// <summary> One scrollable window that draws the runs line by line (links blue, underlined) and finds the link under the mouse. </summary>
         private class PageView : Panel

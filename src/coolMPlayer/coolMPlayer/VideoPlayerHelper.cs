@@ -270,7 +270,7 @@ namespace coolMPlayer
             #region ==打开指定url与离线状态==
             if (!cStatic.IsNullOrWhiteSpace(openUrl))
             {
-                Process.Start(openUrl);
+                SystemBrowser.Open(openUrl);
                 return false;
             }
             else if (!cStatic.IsOnline && allowLiXian) return true;
