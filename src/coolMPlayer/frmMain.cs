@@ -780,16 +780,17 @@ namespace coolMPlayer
                         this.fullScreen.Controls.Add(this.seekBar);
                         this.fullScreen.Controls.Add(this.panelPlayerBottom);
 
-                        this.seekBar.Hide();
-                        this.panelPlayerBottom.Hide();
-
                         this.fullScreen.FormBorderStyle = FormBorderStyle.None;
                         this.fullScreen.WindowState = FormWindowState.Maximized;
                         this.fullScreen.KeyDown += frmMain_KeyDown;
+                        this.fullScreen.KeyPreview = true;  //焦点在（已隐藏的）进度条上时也响应 Esc/Enter/空格
 
                         this.videoPanel.MouseMove += videoPanel_MouseMove;
 
                         this.fullScreen.Show();
+                        this.fullScreen.Bounds = Screen.FromControl(this).Bounds;   //无窗口管理器（Xvfb）时 Maximized 不生效
+                        this.seekBar.Hide();    //Mono 只把可见的控件移入新建的窗口：显示后再隐藏
+                        this.panelPlayerBottom.Hide();
                         #endregion
 
                     }

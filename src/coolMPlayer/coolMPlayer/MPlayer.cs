@@ -119,9 +119,11 @@ namespace coolMPlayer
                 OpenFile(Info.Url);
         }
 
+        /// <summary> 暂停；已停止时没有可暂停的，像 MPlayer 的 pause（切换）那样重新开始播放（frmMain 对暂停以外的状态都调用 Pause） </summary>
         public void Pause()
         {
-            if (Info.PlayState != PlayStates.Ended) Send("set pause yes");
+            if (Info.PlayState == PlayStates.Stopped) Play();
+            else if (Info.PlayState != PlayStates.Ended) Send("set pause yes");
         }
 
         /// <summary> 停止：关闭 mpv，位置回到 0 </summary>
