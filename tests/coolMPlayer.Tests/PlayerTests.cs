@@ -29,6 +29,7 @@ namespace coolMPlayer.Tests
             Ui.Do(() =>
             {
                 Mpv.Close();
+                VideoPlayerHelper.current.shipin = null;   // a local file, not a class video of an earlier test
                 foreach (var f in Application.OpenForms.OfType<Form>().Where(f => f is frmLog || f is MessageBoxEx).ToList()) f.Close();
             });
             Call("setVisibleUI", VideoPlayerHelper.uiVisible.浏览器, true);

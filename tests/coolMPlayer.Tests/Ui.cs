@@ -17,14 +17,16 @@ namespace coolMPlayer.Tests
         static Ui()
         {
             frmMain main = null;
+            string node = null, page = null;
             var ready = new ManualResetEvent(false);
             var t = new Thread(() =>
             {
                 main = new frmMain(0);
                 main.Shown += (s, e) =>
                 {
-                    StartNode = ((TreeView)main.Controls.Find("tvNav", true)[0]).Nodes[0].Text;
-                    StartPage = ((ExtendedWebBrowser2.ExtendedWebBrowser)main.Controls.Find("browser", true)[0]).DocumentText;
+                    if (node != null) return;   // (Mono raises Shown again when the window is shown again)
+                    node = ((TreeView)main.Controls.Find("tvNav", true)[0]).Nodes[0].Text;
+                    page = ((ExtendedWebBrowser2.ExtendedWebBrowser)main.Controls.Find("browser", true)[0]).DocumentText;
                     ready.Set();
                 };
                 new VideoPlayerHelper.SingleInstanceApplicationWrapper(main).Run(new string[0]);
@@ -34,6 +36,8 @@ namespace coolMPlayer.Tests
             t.Start();
             for (var end = DateTime.Now.AddSeconds(60); !ready.WaitOne(200) && DateTime.Now < end; )
                 Answer(DialogResult.No, 0, "欢迎使用233网校播放器，本版更新日志：");   // the tips dialog of the first starts
+            StartNode = node;
+            StartPage = page;
             Main = main;
         }
 
