@@ -43,6 +43,8 @@ namespace ExtendedWebBrowser2
         private static readonly Uri Blank = new Uri("about:blank");
         private static readonly Regex reToken = new Regex(@"<!--.*?-->|<[!?][^>]*>|<(script|style|head|title)\b.*?</\1\s*>|<(/?)([a-zA-Z][\w:-]*)((?:[^>""']|""[^""]*""|'[^']*')*)>|[^<]+|<", RegexOptions.Singleline | RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private static readonly Regex reAttr = new Regex(@"([\w:-]+)(?:\s*=\s*(?:""([^""]*)""|'([^']*)'|([^\s>]+)))?", RegexOptions.Compiled);
+        private static readonly Regex reOnclick = new Regex(@"\bonclick\s*=", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        private static readonly Regex reHref = new Regex(@"\bhref\s*=", RegexOptions.Compiled | RegexOptions.IgnoreCase);
         private static readonly Regex reGL = new Regex(@"\bgL\s*\(\s*(-?\d+)\s*,\s*'(\w*)'", RegexOptions.Compiled);
         private static readonly Regex reBlock = new Regex(@"^(div|p|br|li|ul|ol|tr|table|h[1-6]|hr|dt|dd|center|form|body)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private const BindingFlags Inst = BindingFlags.NonPublic | BindingFlags.Instance;
@@ -231,8 +233,8 @@ namespace ExtendedWebBrowser2
                 if (link != null)
                 {
                     if (tag == linkTag) depth += close ? -1 : (m.Groups[4].Value.TrimEnd().EndsWith("/") ? 0 : 1);
-                    if (depth > 0) continue;
-                    Add(items, link.Text, link);
+                    if (depth > 0 && (close || !(reOnclick.IsMatch(m.Groups[4].Value) || tag == "a" && reHref.IsMatch(m.Groups[4].Value)))) continue;
+                    Add(items, link.Text, link);    // the link ends here, or a link inside it (上次观看's gL in the top bar) takes over
                     link = null;
                     if (close) { if (block) items.Add(new KeyValuePair<string, El>(null, null)); continue; }
                 }
