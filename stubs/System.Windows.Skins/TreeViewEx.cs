@@ -21,6 +21,15 @@ namespace System.Windows.Skins.Forms
         /// <summary> Font of the nodes that have child nodes (null: the tree's Font). </summary>
         public Font ParentFont { get; set; }
 
+        /// <summary> A menu that a NodeMouseClick handler gives the node opens on that same right click, as in Windows' tree
+        /// (its click comes before the context menu; Mono's tree looks for the node's menu on mouse down, before the handler). </summary>
+        protected override void OnNodeMouseClick(TreeNodeMouseClickEventArgs e)
+        {
+            base.OnNodeMouseClick(e);
+            ContextMenuStrip menu = e.Node.ContextMenuStrip;
+            if (e.Button == MouseButtons.Right && menu != null && !menu.Visible && e.Node.TreeView == this) menu.Show(this, e.Location);
+        }
+
         protected override void OnDrawNode(DrawTreeNodeEventArgs e)
         {
             base.OnDrawNode(e);
