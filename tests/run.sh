@@ -9,4 +9,4 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/8233) 2>/dev/null; then
   sleep 1
 fi
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)
-xvfb-run -a mono "$runner/xunit.console.exe" tests/coolMPlayer.Tests/bin/Debug/net48/coolMPlayer.Tests.dll -parallel none -noshadow "$@"
+timeout 1800 xvfb-run -a mono "$runner/xunit.console.exe" tests/coolMPlayer.Tests/bin/Debug/net48/coolMPlayer.Tests.dll -parallel none -noshadow "$@"

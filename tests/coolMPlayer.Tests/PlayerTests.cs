@@ -56,6 +56,7 @@ namespace coolMPlayer.Tests
         {
             string copy = Path.Combine(Path.GetTempPath(), "player-tests-clip.mp4");   // not the file played last
             File.Copy(Ui.Clip, copy, true);
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Desktop"));   // Mono's file dialog opens there (a message box stops it where there is none)
             Ui.Main.BeginInvoke(new Action(() => F<ToolStripItem>("打开文件ToolStripMenuItem").PerformClick()));
             Form dialog = null;
             Assert.True(Ui.WaitFor(() => (dialog = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.AcceptButton != null && !(f is MessageBoxEx))) != null));
