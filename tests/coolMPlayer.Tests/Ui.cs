@@ -35,7 +35,7 @@ namespace coolMPlayer.Tests
             t.IsBackground = true;
             t.Start();
             for (var end = DateTime.Now.AddSeconds(60); !ready.WaitOne(200) && DateTime.Now < end; )
-                Answer(DialogResult.No, 0, "欢迎使用233网校播放器，本版更新日志：");   // the tips dialog of the first starts
+                Answer(DialogResult.Yes, 0, "欢迎使用233网校播放器，本版更新日志：");   // the tips dialog of the first starts: "don't show it again"
             StartNode = node;
             StartPage = page;
             Main = main;
