@@ -36,6 +36,8 @@ namespace coolMPlayer.Tests
             t.Start();
             for (var end = DateTime.Now.AddSeconds(60); !ready.WaitOne(200) && DateTime.Now < end; )
                 Answer(DialogResult.Yes, 0, "欢迎使用233网校播放器，本版更新日志：");   // the tips dialog of the first starts: "don't show it again"
+            // when the tests end: close the program its own way (player, downloads, message loop) before the runtime unloads its thread
+            AppDomain.CurrentDomain.DomainUnload += (s, e) => { main.BeginInvoke(new Action(() => main.Close())); t.Join(15000); };
             StartNode = node;
             StartPage = page;
             Main = main;
