@@ -96,14 +96,7 @@ namespace MyDownloader.App.UI
                 "批量下载", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2, 30))
                 return DialogResult.Abort;
             DialogResult skip = all ? DialogResult.Yes : DialogResult.Ignore;
-            JObject o = null;
-            long id = 0;
-            try
-            {
-                o = JsonConvert.DeserializeObject<JObject>(json ?? string.Empty, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
-                if (o != null && o["ID"] != null) id = (long)o["ID"];
-            }
-            catch (Exception ex) when (ex is JsonException || ex is ArgumentException || ex is FormatException || ex is InvalidCastException || ex is OverflowException) { }
+            long id = cStatic.GetValueFromJsonAs(json, "ID", 0L);
             if (id <= 0 || cStatic.IsNullOrWhiteSpace(url))
             {
                 if (single) MessageBoxEx.Show("该讲没有可下载的视频！", 2);
@@ -121,6 +114,7 @@ namespace MyDownloader.App.UI
                 list.Items.Remove(old.Row);
                 items.Remove(old);
             }
+            JObject o = (JObject)cStatic.ParseJson(json);
             o["hdcode"] = pcInfo.HardwareCode;
             Item it = new Item { ID = id, Url = url, Json = o.ToString(Formatting.None), Dest = Path.Combine(SaveFolder(), id + ".dalsatec") };
             it.Row = list.Items.Add(new ListViewItem(new[] { cStatic.IsNullOrWhiteSpace(title) ? id.ToString() : title, "", "0%", "等待" }));

@@ -131,14 +131,6 @@ namespace System.Data.Cool.Coding
                 return JToken.ReadFrom(r);
         }
 
-        /// <summary> Dictionary&lt;string,object&gt;, List&lt;object&gt;, long, double, bool, string or null. </summary>
-        internal static object ToPlain(JToken t)
-        {
-            if (t is JObject) return ((JObject)t).Properties().ToDictionary(p => p.Name, p => ToPlain(p.Value));
-            if (t is JArray) return t.Select(ToPlain).ToList();
-            return t is JValue ? ((JValue)t).Value : null;
-        }
-
         static object JsonValue(string json, string key)
         {
             if (string.IsNullOrWhiteSpace(json) || key == null) return null;

@@ -5,7 +5,6 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using Newtonsoft.Json.Linq;
 
 namespace System.Data.Cool.Coding
 {
@@ -20,13 +19,13 @@ namespace System.Data.Cool.Coding
         public static mTable LoadFromJson(string json)
         {
             mTable t = new mTable();
-            foreach (JObject o in ((JArray)cStatic.ParseJson(json)).OfType<JObject>())
+            foreach (Dictionary<string, object> o in ((List<object>)fastJSON.JSON.Instance.Parse(json)).OfType<Dictionary<string, object>>())
             {
                 mRow r = new mRow(t);
-                foreach (JProperty p in o.Properties())
+                foreach (KeyValuePair<string, object> p in o)
                 {
-                    if (!t.Columns.Contains(p.Name)) t.Columns.Add(p.Name);
-                    r.Cells.Add(new mCell(p.Name, cStatic.ToPlain(p.Value)));
+                    if (!t.Columns.Contains(p.Key)) t.Columns.Add(p.Key);
+                    r.Cells.Add(new mCell(p.Key, p.Value));
                 }
                 t.Rows.Add(r);
             }
