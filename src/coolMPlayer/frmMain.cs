@@ -1149,7 +1149,7 @@ namespace coolMPlayer
                 #region 建立当前视频及之后视频的播放队列
                 if (VideoPlayerHelper.current.shipin == null) VideoPlayerHelper.current.shipin = new VideoPlayerHelper.VideoInfo();
                 string json;
-                if (VideoPlayerHelper.db.Get(gotoid, out json))
+                if (cStatic.GetValueFromUrl(e.Url.Query, "a") != "no" && VideoPlayerHelper.db.Get(gotoid, out json))   //付费视频不成为当前视频
                 {
                     if (VideoPlayerHelper.current.shipin != null && VideoPlayerHelper.current.shipin.ID > 0)
                     {
@@ -2388,6 +2388,7 @@ namespace coolMPlayer
 
         private void btn静音切换_MouseEnter(object sender, EventArgs e)
         {
+            this.voiceBar.Left = this.btn静音切换.Right + 2;   //隐藏时面板改变大小（全屏切换），Mono 不移动它
             this.voiceBar.Show();
         }
 

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Windows.Forms;
 using System.Data.Cool.Coding;
 
 namespace coolMPlayer
 {
-    /// <summary>选项设置：VideoPlayerHelper 的播放器设置（vo、ao、缓存、参数、视频服务器、下载目录）与播放器路径</summary>
+    /// <summary>选项设置：VideoPlayerHelper 的播放器设置（vo、ao、缓存、参数、视频服务器、下载目录）</summary>
     public class frmSettings : System.Windows.Skins.Forms.FormEx
     {
         private TextBox txtVo;
@@ -15,8 +14,6 @@ namespace coolMPlayer
         private TextBox txtArgs;
         private NumericUpDown numServer;
         private ComboBox cbxSaveDir;
-        private TextBox txtPlayer;
-        private System.Windows.Skins.Forms.ButtonEx btnBrowse;
         private System.Windows.Skins.Forms.ButtonEx btnOK;
         private System.Windows.Skins.Forms.ButtonEx btnCancel;
         private System.ComponentModel.IContainer components = null;
@@ -33,18 +30,6 @@ namespace coolMPlayer
             if (folders != null) foreach (string f in folders) cbxSaveDir.Items.Add(f);
             if (cbxSaveDir.Items.Count > 0)
                 cbxSaveDir.SelectedIndex = VideoPlayerHelper.videoSaveDirIndex < cbxSaveDir.Items.Count ? VideoPlayerHelper.videoSaveDirIndex : 0;
-            txtPlayer.Text = Info.MpvExeFullPath;
-        }
-
-        private void btnBrowse_Click(object sender, EventArgs e)
-        {
-            using (OpenFileDialog dlg = new OpenFileDialog())
-            {
-                dlg.Title = "选择播放器程序";
-                dlg.Filter = "播放器程序 (*.exe)|*.exe|所有文件|*.*";
-                if (File.Exists(txtPlayer.Text)) dlg.FileName = txtPlayer.Text;
-                if (dlg.ShowDialog(this) == DialogResult.OK) txtPlayer.Text = dlg.FileName;
-            }
         }
 
         private void btnOK_Click(object sender, EventArgs e)
@@ -55,8 +40,6 @@ namespace coolMPlayer
             VideoPlayerHelper.mplayerArgs = txtArgs.Text.Trim();
             VideoPlayerHelper.videoServerIndex = (int)numServer.Value;
             if (cbxSaveDir.SelectedIndex > -1) VideoPlayerHelper.videoSaveDirIndex = cbxSaveDir.SelectedIndex;
-            string player = txtPlayer.Text.Trim();
-            if (player != Info.MpvExeFullPath) Info.MpvExeFullPath = player;//只保存存在的 .exe
             this.DialogResult = DialogResult.OK;
             this.Close();
         }
@@ -93,8 +76,6 @@ namespace coolMPlayer
             this.txtArgs = new TextBox();
             this.numServer = new NumericUpDown();
             this.cbxSaveDir = new ComboBox();
-            this.txtPlayer = new TextBox();
-            this.btnBrowse = new System.Windows.Skins.Forms.ButtonEx();
             this.btnOK = new System.Windows.Skins.Forms.ButtonEx();
             this.btnCancel = new System.Windows.Skins.Forms.ButtonEx();
             ((System.ComponentModel.ISupportInitialize)(this.numCache)).BeginInit();
@@ -110,7 +91,6 @@ namespace coolMPlayer
             this.AddLabel("播放器参数：", 130);
             this.AddLabel("视频服务器：", 160);
             this.AddLabel("视频保存目录：", 190);
-            this.AddLabel("播放器路径：", 220);
             // 
             // txtVo
             // 
@@ -165,25 +145,6 @@ namespace coolMPlayer
             this.cbxSaveDir.TabIndex = 5;
             this.toolTip.SetToolTip(this.cbxSaveDir, "下载的视频保存到此目录");
             // 
-            // txtPlayer
-            // 
-            this.txtPlayer.Location = new System.Drawing.Point(120, 220);
-            this.txtPlayer.Name = "txtPlayer";
-            this.txtPlayer.Size = new System.Drawing.Size(334, 21);
-            this.txtPlayer.TabIndex = 6;
-            this.toolTip.SetToolTip(this.txtPlayer, "只保存存在的 .exe 播放器程序");
-            // 
-            // btnBrowse
-            // 
-            this.btnBrowse.ControlState = System.Windows.Skins.Forms.ControlState.Normal;
-            this.btnBrowse.Location = new System.Drawing.Point(460, 218);
-            this.btnBrowse.Name = "btnBrowse";
-            this.btnBrowse.Size = new System.Drawing.Size(30, 24);
-            this.btnBrowse.TabIndex = 7;
-            this.btnBrowse.Text = "…";
-            this.btnBrowse.UseVisualStyleBackColor = false;
-            this.btnBrowse.Click += new System.EventHandler(this.btnBrowse_Click);
-            // 
             // btnOK
             // 
             this.btnOK.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
@@ -223,8 +184,6 @@ namespace coolMPlayer
             this.Controls.Add(this.txtArgs);
             this.Controls.Add(this.numServer);
             this.Controls.Add(this.cbxSaveDir);
-            this.Controls.Add(this.txtPlayer);
-            this.Controls.Add(this.btnBrowse);
             this.Controls.Add(this.btnOK);
             this.Controls.Add(this.btnCancel);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;

@@ -35,12 +35,12 @@ def num(s, default=0):
 
 
 class Store:
-    """The data file (re-read when its time or size changes) and what the server keeps: feedback messages, upload counts."""
+    """The data file (re-read when its time or size changes) and what the server keeps: feedback messages."""
 
     def __init__(self, path, side, port):
         self.path, self.side, self.port = path, side, port
         self.lock = threading.Lock()
-        self.stamp, self.data, self.counts = None, None, {}
+        self.stamp, self.data = None, None
         self.messages = []
         if side and os.path.exists(side):
             with open(side, encoding="utf-8") as f:
@@ -171,8 +171,6 @@ def answer(store, act, q):
     if act == "lo":
         u = user_by_name(d, g("u"))
         if u and en_md5(u.get("password", "")) == g("m").lower():
-            if g("hdcode"):  # kept in memory until the data file changes
-                u["hdcodeLogin"] = g("hdcode")
             return {"S": 1, "msg": "登录成功", "u": u["name"]}
         return {"S": 0, "msg": "用户名或密码错误"}
     if act == "msg":
@@ -182,13 +180,11 @@ def answer(store, act, q):
         return d.get("replies", {}).get(u["name"], {}) if u else {}
     if act in ("wa1", "wa2"):
         return d.get("commands", {}).get(act) or {}
-    if act == "regChk":  # registration stand-in: never registers
+    if act == "regChk":  # registration stand-in: never registers; the machine in val is the user's last login
+        u = user_by_token(d, g("u"))
+        if u and g("val"):  # kept in memory until the data file changes
+            u["hdcodeLogin"] = json.loads(de_fast(g("val"))).get("hdcode")
         return {"S": 0}
-    if act in ("updCount", "xzCount"):
-        key = (act, g("u"))
-        with store.lock:
-            store.counts[key] = store.counts.get(key, 0) + 1
-            return {"S": 1, "Count": store.counts[key]}
     if act == "toSelleria":
         def dec(s):
             try:

@@ -1,7 +1,6 @@
 // Stand-in for Microsoft.VisualBasic.ApplicationServices (WindowsFormsApplicationBase and its start-up event args):
 // single instance through a per-user listener on 127.0.0.1, as Debian's Mono ships no runtime Microsoft.VisualBasic.dll.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO;
@@ -22,12 +21,10 @@ namespace Microsoft.VisualBasic.ApplicationServices
 
     public class StartupNextInstanceEventArgs : EventArgs
     {
-        public StartupNextInstanceEventArgs(ReadOnlyCollection<string> args, bool bringToForeground)
+        public StartupNextInstanceEventArgs(bool bringToForeground)
         {
-            CommandLine = args;
             BringToForeground = bringToForeground;
         }
-        public ReadOnlyCollection<string> CommandLine { get; private set; }
         public bool BringToForeground { get; set; }
     }
 
@@ -45,7 +42,7 @@ namespace Microsoft.VisualBasic.ApplicationServices
             return !eventArgs.Cancel;
         }
 
-        /// <summary> Raised on the first instance's UI thread with the command line of a later start. </summary>
+        /// <summary> Raised on the first instance's UI thread when a later start is made. </summary>
         protected virtual void OnStartupNextInstance(StartupNextInstanceEventArgs eventArgs)
         {
             if (eventArgs.BringToForeground && MainForm != null)
@@ -61,7 +58,7 @@ namespace Microsoft.VisualBasic.ApplicationServices
             Application.Run(MainForm);
         }
 
-        /// <summary> The first start listens and runs; a later start hands its command line to the first one and returns. </summary>
+        /// <summary> The first start listens and runs; a later start tells the first one and returns. </summary>
         public void Run(string[] commandLine)
         {
             ReadOnlyCollection<string> args = new ReadOnlyCollection<string>(commandLine ?? new string[0]);
@@ -81,7 +78,7 @@ namespace Microsoft.VisualBasic.ApplicationServices
                     catch (SocketException)
                     {
                         l.Server.Close();
-                        if (HandOver(ep, args)) return;
+                        if (HandOver(ep)) return;
                         Thread.Sleep(200);  // the port's owner did not answer: it may be closing, try again; then run alone
                     }
                 }
@@ -106,7 +103,7 @@ namespace Microsoft.VisualBasic.ApplicationServices
             return 20000 + (int)(h % 40000);
         }
 
-        private static bool HandOver(IPEndPoint ep, ReadOnlyCollection<string> args)
+        private static bool HandOver(IPEndPoint ep)
         {
             try
             {
@@ -117,8 +114,6 @@ namespace Microsoft.VisualBasic.ApplicationServices
                     NetworkStream s = c.GetStream();
                     BinaryWriter w = new BinaryWriter(s, Encoding.UTF8);
                     w.Write(Magic);
-                    w.Write(args.Count);
-                    foreach (string a in args) w.Write(a ?? string.Empty);
                     w.Flush();
                     return new BinaryReader(s, Encoding.UTF8).ReadString() == Magic;
                 }
@@ -133,7 +128,6 @@ namespace Microsoft.VisualBasic.ApplicationServices
             while (l != null)
             {
                 TcpClient c;
-                List<string> list = new List<string>();
                 try { c = l.AcceptTcpClient(); }
                 catch (SocketException) { return; }       // stopped
                 catch (ObjectDisposedException) { return; }
@@ -145,15 +139,12 @@ namespace Microsoft.VisualBasic.ApplicationServices
                         NetworkStream s = c.GetStream();
                         BinaryReader r = new BinaryReader(s, Encoding.UTF8);
                         if (r.ReadString() != Magic) continue;
-                        int n = r.ReadInt32();
-                        if (n < 0 || n > 1000) continue;
-                        for (int i = 0; i < n; i++) list.Add(r.ReadString());
                         BinaryWriter w = new BinaryWriter(s, Encoding.UTF8);
                         w.Write(Magic);
                         w.Flush();
                         s.ReadByte();   // let the later instance close first, so no TIME_WAIT stays on this port
                     }
-                    StartupNextInstanceEventArgs e = new StartupNextInstanceEventArgs(list.AsReadOnly(), true);
+                    StartupNextInstanceEventArgs e = new StartupNextInstanceEventArgs(true);
                     ThreadPool.QueueUserWorkItem(delegate { RaiseOnMainForm(e); });
                 }
                 catch (IOException) { }

@@ -22,17 +22,11 @@ namespace RaptorDB
             string dir = Path.GetDirectoryName(this.path);
             if (!Directory.Exists(dir)) Directory.CreateDirectory(dir);
             if (!File.Exists(this.path)) return;
-            int lines = 0;
             foreach (string line in File.ReadAllLines(this.path, Encoding.UTF8))
             {
-                string[] kv = null;
-                try { kv = JsonConvert.DeserializeObject<string[]>(line); }
-                catch (JsonException) { }
-                if (kv == null || kv.Length != 2 || kv[0] == null) continue;   // a torn last line from a crash
+                string[] kv = JsonConvert.DeserializeObject<string[]>(line);
                 data[kv[0]] = kv[1];
-                lines++;
             }
-            if (lines > 2 * data.Count + 100) Compact();
         }
 
         private static string KeyOf(object key)
@@ -43,16 +37,6 @@ namespace RaptorDB
         private static string Line(string k, string v)
         {
             return JsonConvert.SerializeObject(new[] { k, v }) + "\n";
-        }
-
-        private void Compact()
-        {
-            StringBuilder sb = new StringBuilder();
-            foreach (KeyValuePair<string, string> p in data) sb.Append(Line(p.Key, p.Value));
-            string tmp = path + ".tmp";
-            File.WriteAllText(tmp, sb.ToString(), new UTF8Encoding(false));
-            File.Delete(path);
-            File.Move(tmp, path);
         }
 
         public bool Get(object key, out string value)

@@ -118,7 +118,8 @@ namespace System.Data.Cool.Coding
 
         public static DateTime Now { get { return DateTime.Now; } }
         public static long TickCount { get { return Environment.TickCount & int.MaxValue; } }
-        public static bool isDebug { get { return Debugger.IsAttached; } }
+        /// <summary> A debug build of the library; the one that users run is not. </summary>
+        public static bool isDebug { get { return false; } }
         /// <summary> Only the author's machine. </summary>
         public static bool isAuthorPC { get { return pcInfo.HardwareCode == "DEV_MACHINE_HARDWARE_CODE"; } }
         public static config publicConfig { get { return config.publicConfig; } }

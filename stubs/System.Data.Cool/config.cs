@@ -169,7 +169,13 @@ namespace System.Data.Cool.Coding
 
         public static string EnFast(string s) { return Convert.ToBase64String(Xor(Encoding.UTF8.GetBytes(s ?? string.Empty), K2)); }
 
-        public static string DeFast(string s) { return Encoding.UTF8.GetString(Xor(Convert.FromBase64String(s), K2)); }
+        /// <summary> Refuses (FormatException) a text that EnFast didn't make. </summary>
+        public static string DeFast(string s)
+        {
+            string t = Encoding.UTF8.GetString(Xor(Convert.FromBase64String(s), K2));
+            if (EnFast(t) != s) throw new FormatException("Not an EnFast text.");
+            return t;
+        }
     }
 
     /// <summary> This machine. </summary>

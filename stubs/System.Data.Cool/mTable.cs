@@ -72,24 +72,12 @@ namespace System.Data.Cool.Coding
         public override string ToString() { return ColumnName + "=" + Value; }
     }
 
-    /// <summary> A WebClient with UTF-8 text and a timeout (ms). </summary>
+    /// <summary> A WebClient with UTF-8 text. </summary>
     public class WebClientEx : WebClient
     {
-        public int Timeout { get; set; }
-
-        public WebClientEx(int timeoutMs = 15000)
+        public WebClientEx()
         {
-            Timeout = timeoutMs;
             Encoding = Encoding.UTF8;
-        }
-
-        protected override WebRequest GetWebRequest(Uri address)
-        {
-            WebRequest r = base.GetWebRequest(address);
-            r.Timeout = Timeout;
-            HttpWebRequest h = r as HttpWebRequest;
-            if (h != null) h.ReadWriteTimeout = Timeout;
-            return r;
         }
     }
 

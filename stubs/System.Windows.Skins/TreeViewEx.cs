@@ -21,6 +21,9 @@ namespace System.Windows.Skins.Forms
         /// <summary> Font of the nodes that have child nodes (null: the tree's Font). </summary>
         public Font ParentFont { get; set; }
 
+        /// <summary> Where a node's arrow is drawn: a left click there opens or closes the node (the tree shows no plus/minus of its own). </summary>
+        int ArrowX(TreeNode node) { return 6 + node.Level * Indent; }
+
         /// <summary> A menu that a NodeMouseClick handler gives the node opens on that same right click, as in Windows' tree
         /// (its click comes before the context menu; Mono's tree looks for the node's menu on mouse down, before the handler). </summary>
         protected override void OnNodeMouseClick(TreeNodeMouseClickEventArgs e)
@@ -28,6 +31,7 @@ namespace System.Windows.Skins.Forms
             base.OnNodeMouseClick(e);
             ContextMenuStrip menu = e.Node.ContextMenuStrip;
             if (e.Button == MouseButtons.Right && menu != null && !menu.Visible && e.Node.TreeView == this) menu.Show(this, e.Location);
+            if (e.Button == MouseButtons.Left && e.Node.Nodes.Count > 0 && e.X >= ArrowX(e.Node) - 2 && e.X < ArrowX(e.Node) + 12) e.Node.Toggle();
         }
 
         protected override void OnDrawNode(DrawTreeNodeEventArgs e)
@@ -45,7 +49,7 @@ namespace System.Windows.Skins.Forms
             using (var p = new Pen(ControlPaint.Dark(ColorEnd, 0.2f))) g.DrawLine(p, row.Left, row.Bottom - 1, row.Right, row.Bottom - 1);
 
             Color fore = selected ? Color.White : node.ForeColor.IsEmpty ? ForeColor : node.ForeColor;
-            int x = 6 + node.Level * Indent;
+            int x = ArrowX(node);
             if (node.Nodes.Count > 0)
             {
                 int cy = row.Top + row.Height / 2;

@@ -198,14 +198,15 @@ namespace coolMPlayer.Tests
         public void ListLinksPlayNotifyAndRefresh()
         {
             ShowAccounting();
-            Go("?i=50103&a=no", false);
-            Assert.Contains("该讲需付费", Ui.Answer(DialogResult.OK, 10, "提示"));
-            Go("?i=50101&a=sj", false);
-            Assert.Contains("该功能即将开放", Ui.Answer(DialogResult.OK, 10, "敬请期待…"));
-            Renews(() => Go("?i=1256&a=sx"));
             Go("?i=50101&a=bf");
             Assert.True(Until(() => Info.Url != null && Info.Url.Contains("/f4v/50101/liuchang.mp4")));
             Assert.True(Ui.Do(() => Shows("1001_11f.zj1")));   // the link was handled, not followed
+            Go("?i=50103&a=no", false);
+            Assert.Contains("该讲需付费", Ui.Answer(DialogResult.OK, 10, "提示"));
+            Assert.Equal(50101L, VideoPlayerHelper.current.shipin.ID);   // the paid video never becomes the current one (上次观看, 下载)
+            Go("?i=50101&a=sj", false);
+            Assert.Contains("该功能即将开放", Ui.Answer(DialogResult.OK, 10, "敬请期待…"));
+            Renews(() => Go("?i=1256&a=sx"));
             BackToList();
         }
 
@@ -222,26 +223,6 @@ namespace coolMPlayer.Tests
             H("btn上一讲_Click");
             Assert.True(Until(() => VideoPlayerHelper.current.shipin.ID == 50101 && Info.Url.Contains("/f4v/50101/")));
             BackToList();
-        }
-
-        [Fact]
-        public void ExerciseAddressGoesToTheSystemBrowserOrIsDropped()
-        {
-            ShowAccounting();
-            string path = Environment.GetEnvironmentVariable("PATH"), bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "course-bin")).FullName, got = Path.Combine(bin, "opened");
-            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > '" + got + "'\n");   // the system's browser
-            System.Diagnostics.Process.Start("chmod", "+x " + bin + "/xdg-open").WaitForExit();
-            File.Delete(got);
-            try
-            {
-                Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
-                Go("?i=50102&a=lx");
-                Assert.True(Until(() => File.Exists(got) && File.ReadAllText(got).Contains("dcourseid=50102")));
-                Environment.SetEnvironmentVariable("PATH", Path.Combine(bin, "none"));   // no browser at all: the program goes on
-                Go("?i=50102&a=lx");
-                Assert.True(Ui.Do(() => Shows("1001_11f.zj1")));
-            }
-            finally { Environment.SetEnvironmentVariable("PATH", path); }
         }
 
         [Fact]

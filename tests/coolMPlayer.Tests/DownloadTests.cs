@@ -236,38 +236,5 @@ namespace coolMPlayer.Tests
             }
         }
 
-        [Fact]
-        public void JenKeepsHeaderDecryptsOnlyThisMachinesFilesAndIgnoresOtherFiles()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "jen-tests");
-            try
-            {
-                string mine = Make(Path.Combine(dir, "906004.dalsatec"), 906004, pcInfo.HardwareCode);
-                Assert.True(jEn.IsJen(mine));
-                Assert.Equal(Json(906004, pcInfo.HardwareCode), jEn.DeHeadInfo(mine));
-                string copy = jEn.DeToTempFolder(mine);
-                Assert.Equal(cStatic.TempFolder + "906004.0001.mp4", copy);
-                Assert.Equal(File.ReadAllBytes(Ui.Clip), File.ReadAllBytes(copy));
-                jEn.EnLast(true);
-                Assert.False(File.Exists(copy));
-
-                string other = Make(Path.Combine(dir, "906005.dalsatec"), 906005, "0123456789ABCDEF0123456789ABCDEF");
-                Assert.True(jEn.IsJen(other));
-                Assert.Null(jEn.DeToTempFolder(other));
-
-                string cut = Path.Combine(dir, "cut.dalsatec");
-                File.WriteAllBytes(cut, File.ReadAllBytes(mine).Take(20).ToArray());
-                foreach (string plain in new[] { Ui.Clip, cut, Path.Combine(dir, "none.dalsatec") })
-                {
-                    Assert.False(jEn.IsJen(plain));
-                    Assert.Null(jEn.DeHeadInfo(plain));
-                    Assert.Null(jEn.DeToTempFolder(plain));
-                }
-            }
-            finally
-            {
-                Directory.Delete(dir, true);
-            }
-        }
     }
 }

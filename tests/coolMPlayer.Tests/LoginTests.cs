@@ -221,28 +221,29 @@ namespace coolMPlayer.Tests
         [Fact]
         public void TimerLogsOutWhenTheAccountLoggedInOnAnotherMachine()
         {
-            string m = Encrypt.EnMD5("123456");
+            Func<string> last = () => cStatic.GetValueFromJson(ServerGet("msg&u=" + Encrypt.EnMD5("zhangsan")), "hdcodeLogin");
+            Action signIn = () =>
+            {
+                SignIn("zhangsan", "123456");
+                Assert.True(SpinWait(() => last() == pcInfo.HardwareCode));   // the regChk that this machine's sign-in posts
+                VideoPlayerHelper.current._班级已过期 = VideoPlayerHelper.current._班级来自免费节点 = false;   // no expired class opened
+                Ui.Call(Ui.Main, "cStatic_OnTimer", 2UL, DateTime.Now);
+                AssertSignedIn("zhangsan");
+            };
             Run(() =>
             {
-                try
-                {
-                    SignIn("zhangsan", "123456");
-                    VideoPlayerHelper.current._班级已过期 = VideoPlayerHelper.current._班级来自免费节点 = false;   // no expired class opened
-
-                    ServerGet(string.Format("lo&u=zhangsan&m={0}&gurl=&hdcode={1}", m, pcInfo.HardwareCode));
-                    Ui.Call(Ui.Main, "cStatic_OnTimer", 2UL, DateTime.Now);
-                    AssertSignedIn("zhangsan");     // the last login was this machine
-
-                    ServerGet(string.Format("lo&u=zhangsan&m={0}&gurl=&hdcode=OTHER-PC-1", m));
-                    Ui.Call(Ui.Main, "cStatic_OnTimer", 1UL, DateTime.Now);
-                    AssertSignedIn("zhangsan");     // the first tick does nothing
-                    Ui.Call(Ui.Main, "cStatic_OnTimer", 2UL, DateTime.Now);
-                    Assert.Null(Info.LoginToken);
-                    Assert.Equal("登录", Ui.Do(() => Menu.Text));
-                    Assert.Contains("账号在另一电脑【机器码:OTHER-PC-1】登录，您被迫下线！",
-                        Ui.Do(() => Ui.Get<ExtendedWebBrowser2.ExtendedWebBrowser>(Ui.Main, "browser").DocumentText));
-                }
-                finally { ServerGet(string.Format("lo&u=zhangsan&m={0}&gurl=&hdcode={1}", m, pcInfo.HardwareCode)); }
+                signIn();
+                using (var wc = new WebClient())   // what a second machine's program posts after its sign-in
+                    wc.UploadValues(cStatic.GetServerUrl("regChk"), new System.Collections.Specialized.NameValueCollection
+                        { { "u", Encrypt.EnMD5("zhangsan") }, { "val", Encrypt.EnFast("{\"hdcode\":\"OTHER-PC-1\"}") } });
+                Ui.Call(Ui.Main, "cStatic_OnTimer", 1UL, DateTime.Now);
+                AssertSignedIn("zhangsan");     // the first tick does nothing
+                Ui.Call(Ui.Main, "cStatic_OnTimer", 2UL, DateTime.Now);
+                Assert.Null(Info.LoginToken);
+                Assert.Equal("登录", Ui.Do(() => Menu.Text));
+                Assert.Contains("账号在另一电脑【机器码:OTHER-PC-1】登录，您被迫下线！",
+                    Ui.Do(() => Ui.Get<ExtendedWebBrowser2.ExtendedWebBrowser>(Ui.Main, "browser").DocumentText));
+                signIn();   // signed in here again: not logged out again
             });
         }
     }

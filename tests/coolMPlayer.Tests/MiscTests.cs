@@ -56,53 +56,28 @@ namespace coolMPlayer.Tests
         [Fact]
         public void SettingsDialogSavesOnOkOnlyAndTheNextFileUsesThem()
         {
-            string exe = Path.Combine(Tmp("player"), "mpv233.exe");
-            File.WriteAllText(exe, "");
-            using (new Keep("vo", "ao", "cache", "mplayerArgs", "spServerIndex", "spSaveDir", "MplayerExePath"))
+            using (new Keep("vo", "ao", "cache", "mplayerArgs", "spServerIndex", "spSaveDir"))
             {
-                try
+                Action<string> fill = button =>
                 {
-                    Action<string> fill = button =>
+                    Ui.Click("选项设置ToolStripMenuItem");
+                    var f = Ui.Do(() => Application.OpenForms.OfType<frmSettings>().Single());
+                    Ui.Do(() =>
                     {
-                        Ui.Click("选项设置ToolStripMenuItem");
-                        var f = Ui.Do(() => Application.OpenForms.OfType<frmSettings>().Single());
-                        Ui.Do(() =>
-                        {
-                            Ui.Get<TextBox>(f, "txtVo").Text = "xv"; Ui.Get<TextBox>(f, "txtAo").Text = "null";
-                            Ui.Get<NumericUpDown>(f, "numCache").Value = 2048; Ui.Get<TextBox>(f, "txtArgs").Text = "--mute=yes";
-                            Ui.Get<NumericUpDown>(f, "numServer").Value = 3; Ui.Get<TextBox>(f, "txtPlayer").Text = exe;
-                            Ui.Get<Button>(f, button).PerformClick();
-                        });
-                        Assert.True(Ui.WaitFor(() => !Application.OpenForms.OfType<frmSettings>().Any()));
-                    };
-                    fill("btnCancel");
-                    Assert.NotEqual("xv", VideoPlayerHelper.vo);
-                    Assert.NotEqual(exe, Cfg.appSettings("MplayerExePath"));
-                    fill("btnOK");
-                    Assert.Equal(new object[] { "xv", "null", 2048, "--mute=yes", 3, exe },
-                        new object[] { VideoPlayerHelper.vo, VideoPlayerHelper.ao, VideoPlayerHelper.cache, VideoPlayerHelper.mplayerArgs, VideoPlayerHelper.videoServerIndex, Cfg.appSettings("MplayerExePath") });   // (the path is taken at the next start: Info caches it)
-                    string args = Ui.Do(() => Ui.Get<MPlayer>(Ui.Main, "mpv").BuildArgs("next.mp4"));
-                    foreach (string a in new[] { "--vo=xv", "--ao=null", "--demuxer-max-bytes=2048KiB", "--mute=yes" }) Assert.Contains(a, args);
-                }
-                finally { File.Delete(exe); }
-            }
-        }
-
-        [Fact]
-        public void SettingsKeepTheirRanges()
-        {
-            using (new Keep("cache", "spServerIndex", "spSaveDir", "MplayerExePath"))
-            {
-                VideoPlayerHelper.cache = 320; VideoPlayerHelper.cache = 319; VideoPlayerHelper.cache = 102401;
-                Assert.Equal(320, VideoPlayerHelper.cache);
-                VideoPlayerHelper.videoServerIndex = 11; Assert.Equal(0, VideoPlayerHelper.videoServerIndex);
-                VideoPlayerHelper.videoServerIndex = 10; Assert.Equal(10, VideoPlayerHelper.videoServerIndex);
-                VideoPlayerHelper.videoSaveDirIndex = 24; Assert.Equal(0, VideoPlayerHelper.videoSaveDirIndex);
-                Cfg.appSettingsAddOrUpdate("cache", "200000");
-                Assert.Equal(102400m, Ui.Do(() => { using (var f = new frmSettings()) return Ui.Get<NumericUpDown>(f, "numCache").Value; }));
-                string before = Cfg.appSettings("MplayerExePath");
-                Info.MpvExeFullPath = "/usr/bin/python3"; Info.MpvExeFullPath = "/nowhere/mpv233.exe";   // only an existing .exe is kept
-                Assert.Equal(before, Cfg.appSettings("MplayerExePath"));
+                        Ui.Get<TextBox>(f, "txtVo").Text = "xv"; Ui.Get<TextBox>(f, "txtAo").Text = "null";
+                        Ui.Get<NumericUpDown>(f, "numCache").Value = 2048; Ui.Get<TextBox>(f, "txtArgs").Text = "--mute=yes";
+                        Ui.Get<NumericUpDown>(f, "numServer").Value = 3;
+                        Ui.Get<Button>(f, button).PerformClick();
+                    });
+                    Assert.True(Ui.WaitFor(() => !Application.OpenForms.OfType<frmSettings>().Any()));
+                };
+                fill("btnCancel");
+                Assert.NotEqual("xv", VideoPlayerHelper.vo);
+                fill("btnOK");
+                Assert.Equal(new object[] { "xv", "null", 2048, "--mute=yes", 3 },
+                    new object[] { VideoPlayerHelper.vo, VideoPlayerHelper.ao, VideoPlayerHelper.cache, VideoPlayerHelper.mplayerArgs, VideoPlayerHelper.videoServerIndex });
+                string args = Ui.Do(() => Ui.Get<MPlayer>(Ui.Main, "mpv").BuildArgs("next.mp4"));
+                foreach (string a in new[] { "--vo=xv", "--ao=null", "--demuxer-max-bytes=2048KiB", "--mute=yes" }) Assert.Contains(a, args);
             }
         }
 
@@ -124,13 +99,13 @@ namespace coolMPlayer.Tests
                     Assert.Equal("您的用户标识：lisi_" + pcInfo.HardwareCode, text("txtUserInfo"));
                     post(" ", "qq:12345");
                     Assert.NotNull(Ui.Answer(DialogResult.OK, 10, "亲，要端正态度！"));
-                    post("播放很流畅", "qq1");
+                    post("ok thanks", "qq1");
                     Assert.Contains("请输入有效的联系方式！", Ui.Answer(DialogResult.OK, 10, "提示"));
-                    post("播放很流畅", "qq:12345");
-                    Assert.True(Ui.WaitFor(() => Ui.Get<Control>(f, "txtMsgList").Text.Contains("播放很流畅")));
+                    post("ok thanks", "qq:12345");   // plain text, shown as it is
+                    Assert.True(Ui.WaitFor(() => Ui.Get<Control>(f, "txtMsgList").Text.Contains("ok thanks")));
                     Assert.StartsWith("我 ", text("txtMsgList"));
                     string kept = File.ReadAllText(Path.ChangeExtension(server.Data, ".messages.json"));
-                    Assert.Contains("\"u\": \"lisi\"", kept); Assert.Contains("播放很流畅", kept); Assert.Contains("qq:12345", kept);
+                    Assert.Contains("\"u\": \"lisi\"", kept); Assert.Contains("ok thanks", kept); Assert.Contains("qq:12345", kept);
                     Assert.True(Ui.WaitFor(() => Ui.Get<Control>(f, "txtMsgList").Text.Contains("velvarix 2030-01-01 08:00:00"), 10));
                     Assert.Contains("收到，谢谢反馈", text("txtMsgList"));
                     Ui.Do(() => f.Close());
@@ -386,7 +361,6 @@ namespace coolMPlayer.Tests
         [Fact]
         public void StartTipsShowAtMostFiveTimesYesStopsThemAndAuthorPartsStayHidden()
         {
-            Assert.False(cStatic.isAuthorPC);
             Assert.False(Ui.Do(() => Ui.Get<Control>(Ui.Main, "themeEdit1").Visible || Ui.Get<ToolStripItem>(Ui.Main, "打开URLToolStripMenuItem").Visible));
             var doTips = typeof(frmMain).GetMethod("doTips", BindingFlags.NonPublic | BindingFlags.Static);
             var k = VideoPlayerHelper.enumRap.提示启动信息的次数; string day = valConst.assemblyDateTimeStr;

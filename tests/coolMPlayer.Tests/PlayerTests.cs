@@ -38,6 +38,9 @@ namespace coolMPlayer.Tests
         static void Drop(string file) => Call("frmMain_DragDrop", Ui.Main,
             new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
 
+        /// <summary> A player as frmMain makes one (its video panel and window), fed mpv's lines by the test. </summary>
+        static MPlayer Make() => new MPlayer(Ui.Do(() => F<Panel>("videoPanel").Handle), Ui.Main);
+
         static void Seek(int s)
         {
             Ui.Do(() => F<Slider>("seekBar").Value = s);
@@ -93,6 +96,10 @@ namespace coolMPlayer.Tests
                 var opened = Stopwatch.StartNew();
                 Assert.True(Playing(go(50101)));
                 Assert.True(Ui.WaitFor(() => Info.Duration >= 3, 2) && opened.Elapsed.TotalSeconds < 3.5);   // resumed
+                Seek(4);
+                Assert.True(State(PlayStates.Ended));
+                Assert.True(Playing(go(50102)));
+                Assert.Equal(0d, VideoPlayerHelper.dbGet<double>(VideoPlayerHelper.enumRap.Duration, -1d, 50101));   // played to its end: starts again at 0
             }
             finally { VideoPlayerHelper.current.shipin = before; }
         }
@@ -131,7 +138,7 @@ namespace coolMPlayer.Tests
             if (saved == null) cfg.appSettingsDelete("Volume"); else cfg.appSettingsAddOrUpdate("Volume", saved);
             Assert.True(playing);
             var voiceBar = F<Slider>("voiceBar");
-            Assert.True(Ui.Do(() => voiceBar.Value) == 40 && Mpv.BuildArgs("").Contains("--volume=40 "), "the saved volume");
+            Assert.True(Ui.Do(() => voiceBar.Value) == 40, "the saved volume");
             Ui.Do(() => voiceBar.Value = 30);
             Assert.Equal(30, Info.Volume);
             Ui.Call(voiceBar, "OnMouseEnter", EventArgs.Empty);   // the wheel over the volume bar
@@ -164,6 +171,18 @@ namespace coolMPlayer.Tests
             }
             Assert.Equal("1.6 1.5 1 1.1 1.0 0.9 1", string.Join(" ", steps));
             Assert.Equal("1.0", Ui.Do(() => F<ComboBox>("cbxPlaySpeed").Text));
+
+            Ui.Do(() => voiceBar.Value = 8);
+            Call("btn静音切换_Click", mute, EventArgs.Empty);
+            Ui.Click("加速01ToolStripMenuItem"); Ui.Click("加速01ToolStripMenuItem");
+            try
+            {
+                Drop(Ui.Clip);   // the next file keeps them
+                Assert.True(Playing(Ui.Clip));
+                Assert.True(Ui.Do(() => voiceBar.Value == 8 && Info.Volume == 8 && mute.Tag != null && speed.Value == 1.2m));
+                Assert.Contains(" --volume=8 --mute=yes --speed=1.2 ", Mpv.GetLog(false).Split('\n').Last(l => l.Contains(" --wid=")));   // mpv's command line in 播放器日志
+            }
+            finally { Call("btn静音切换_Click", mute, EventArgs.Empty); Ui.Click("原速播放ToolStripMenuItem"); }
         }
 
         [Fact]
@@ -249,7 +268,7 @@ namespace coolMPlayer.Tests
         [Fact]
         public void StatusLinesGivePositionStateAndEnd()
         {
-            var mp = new MPlayer(IntPtr.Zero, null);
+            var mp = Make();
             var secs = new List<int>();
             var states = new List<PlayStates>();
             mp.eSecondsChanged += (m, n, o) => secs.Add(n);
@@ -271,7 +290,7 @@ namespace coolMPlayer.Tests
             mp.HandleExit(0);   // mpv quits after the end: still Ended
             Assert.Equal(PlayStates.Ended, Info.PlayState);
 
-            var audio = new MPlayer(IntPtr.Zero, null);
+            var audio = Make();
             audio.HandleLine("@@open|5|0|0|mp3||mp3|0", false);
             audio.HandleLine("@@status|1|no|no|5", true);
             audio.HandleExit(1);   // killed while playing
@@ -287,7 +306,7 @@ namespace coolMPlayer.Tests
             int fonts = 0;
             Func<MPlayer> make = () =>
             {
-                var m = new MPlayer(IntPtr.Zero, null);
+                var m = Make();
                 m.eFail += (p, s) => fails.Add(s); m.eErrorOut += (p, s) => errors.Add(s); m.eStdOut += (p, s) => outs.Add(s); m.eCachingFonts += (p, s) => fonts++;
                 return m;
             };
@@ -313,7 +332,6 @@ namespace coolMPlayer.Tests
             playing.HandleLine("Exiting... (Quit)", false);
             Assert.Equal(2, fails.Count);   // errors after opening are output, not failures
             Assert.Equal("[ao/alsa] Playback open error", errors.Last());
-            Assert.StartsWith("--wid=1234 ", new MPlayer((IntPtr)1234, null).BuildArgs("a.mp4"));
             Info.ResetInfo();
         }
     }

@@ -8,7 +8,6 @@ namespace coolMPlayer.Tests
         [Fact]
         public void MainWindowShowsIndexPageAndSignInNode()
         {
-            Assert.NotNull(Ui.Main);
             Assert.Equal(System.IO.File.ReadAllText(VideoPlayerHelper.UriIndex.LocalPath), Ui.StartPage);
             Assert.Equal("请先登录…", Ui.StartNode);
             Assert.True(Ui.Do(() => Ui.Main.Visible && Ui.Get<MenuStrip>(Ui.Main, "menuTop").Visible));

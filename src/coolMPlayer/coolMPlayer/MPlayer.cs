@@ -44,6 +44,9 @@ namespace coolMPlayer
         private int gen;
         private bool opened, failed;
         private int lastSecond = -1;
+        private int volume = -1;        //经 SetVolume/Mute/Speed 设的值，下一个文件沿用
+        private bool muted;
+        private decimal speed = 1m;
         private string pendingStatus;
         private readonly List<string> errLines = new List<string>();
         private readonly StringBuilder log = new StringBuilder();
@@ -75,6 +78,7 @@ namespace coolMPlayer
             if (eBeforeNewFileOpen != null) eBeforeNewFileOpen(this);
             Quit();
             Info.ResetInfo();
+            if (volume >= 0) Info.Volume = volume;
             Info.Url = url;
             opened = failed = false;
             isBeginPlaying = false;
@@ -85,7 +89,7 @@ namespace coolMPlayer
             bool online = url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase);
             string path = online ? VideoPlayerHelper.getF4vUrl(url, VideoPlayerHelper.videoTypeIndex, VideoPlayerHelper.videoServerIndex) : url;
             string args = BuildArgs(path);
-            AppendLog(Info.MpvExeFullPath + " " + args);
+            Note(Info.MpvExeFullPath + " " + args);
             try
             {
                 var psi = new ProcessStartInfo(Info.MpvExeFullPath, args)
@@ -155,17 +159,19 @@ namespace coolMPlayer
         public void SetVolume(int volume)
         {
             volume = Math.Max(0, Math.Min(100, volume));
-            Info.Volume = volume;
+            Info.Volume = this.volume = volume;
             Send("set volume " + volume);
         }
 
         public void Mute(bool mute)
         {
+            muted = mute;
             Send(mute ? "set mute yes" : "set mute no");
         }
 
         public void Speed(decimal speed)
         {
+            this.speed = speed;
             Send("set speed " + speed.ToString(CultureInfo.InvariantCulture));
         }
 
@@ -191,10 +197,10 @@ namespace coolMPlayer
         internal string BuildArgs(string path)
         {
             var sb = new StringBuilder();
-            if (videoHandle != IntPtr.Zero) sb.Append("--wid=").Append(videoHandle.ToInt64()).Append(' ');
+            sb.Append("--wid=").Append(videoHandle.ToInt64()).Append(' ');
             sb.Append("--no-config --input-ipc-client=fd://0 --keep-open=yes --idle=no --ytdl=no --input-default-bindings=no --input-vo-keyboard=no --input-cursor=no --osc=no --msg-color=no ");
             sb.Append(Quote("--term-playing-msg=" + OpenMsg)).Append(' ').Append(Quote("--term-status-msg=" + StatusMsg)).Append(' ');
-            sb.Append("--volume=").Append(Info.Volume).Append(' ');
+            sb.Append("--volume=").Append(Info.Volume).Append(muted ? " --mute=yes" : "").Append(" --speed=").Append(speed.ToString(CultureInfo.InvariantCulture)).Append(' ');
             string vo = VideoPlayerHelper.vo, ao = VideoPlayerHelper.ao, more = VideoPlayerHelper.mplayerArgs;
             if (!string.IsNullOrWhiteSpace(vo)) sb.Append(Quote("--vo=" + vo.Trim())).Append(' ');
             if (!string.IsNullOrWhiteSpace(ao)) sb.Append(Quote("--ao=" + ao.Trim())).Append(' ');
@@ -289,7 +295,7 @@ namespace coolMPlayer
             if (f.Length < 5) return;
             double pos = Math.Max(0d, Num(f[1])), total = Num(f[4]);
             if (total > 0) Info.TotalLength = total;
-            Info.Duration = pos;
+            Info.Duration = f[3] == "yes" ? 0d : pos;   //播完：位置回到 0
             int sec = (int)pos;
             if (Info.TotalLength > 0) sec = Math.Min(sec, (int)Info.TotalLength);
             if (sec != lastSecond)
@@ -312,7 +318,7 @@ namespace coolMPlayer
         private void Fail(string reason)
         {
             failed = true;
-            AppendLog("[eFail] " + reason);
+            Note("[eFail] " + reason);
             if (eFail != null) eFail(this, reason);
         }
 
@@ -364,6 +370,13 @@ namespace coolMPlayer
         private void AppendLog(string line)
         {
             lock (log) log.Append(line).Append(Environment.NewLine);
+        }
+
+        /// <summary> 播放器自己写的一行（命令行、[eFail]）：记入日志，像 mpv 的输出一样经 eStdOut 送往打开着的播放器日志 </summary>
+        private void Note(string line)
+        {
+            AppendLog(line);
+            if (eStdOut != null) eStdOut(this, line);
         }
 
         private void StartReader(Process p, Stream s, bool isErr, int g)
@@ -421,7 +434,6 @@ namespace coolMPlayer
         private void Post(int g, Action a)
         {
             Action run = () => { if (g == gen) a(); };
-            if (owner == null) { lock (log) run(); return; }
             try
             {
                 if (!owner.IsDisposed && owner.IsHandleCreated) owner.BeginInvoke(run);
