@@ -31,7 +31,7 @@ namespace System.Windows.Skins.Forms
             base.OnNodeMouseClick(e);
             ContextMenuStrip menu = e.Node.ContextMenuStrip;
             if (e.Button == MouseButtons.Right && menu != null && !menu.Visible && e.Node.TreeView == this) menu.Show(this, e.Location);
-            if (e.Button == MouseButtons.Left && e.Node.Nodes.Count > 0 && e.X >= ArrowX(e.Node) - 2 && e.X < ArrowX(e.Node) + 12) e.Node.Toggle();
+            if (e.Button == MouseButtons.Left && e.Node.Nodes.Count > 0 && e.X >= ArrowX(e.Node) - 2 && e.X < ArrowX(e.Node) + 12) { e.Node.Toggle(); Invalidate(); }
         }
 
         protected override void OnDrawNode(DrawTreeNodeEventArgs e)
