@@ -1146,10 +1146,11 @@ namespace coolMPlayer
             }
             else if (gotoid > 0)
             {
+                string act = cStatic.GetValueFromUrl(e.Url.Query, "a");
                 #region 建立当前视频及之后视频的播放队列
                 if (VideoPlayerHelper.current.shipin == null) VideoPlayerHelper.current.shipin = new VideoPlayerHelper.VideoInfo();
                 string json;
-                if (cStatic.GetValueFromUrl(e.Url.Query, "a") != "no" && VideoPlayerHelper.db.Get(gotoid, out json))   //付费视频不成为当前视频
+                if (act != "no" && VideoPlayerHelper.db.Get(gotoid, out json))   //付费视频不成为当前视频
                 {
                     if (VideoPlayerHelper.current.shipin != null && VideoPlayerHelper.current.shipin.ID > 0)
                     {
@@ -1169,7 +1170,6 @@ namespace coolMPlayer
                 } 
                 #endregion
 
-                string act = cStatic.GetValueFromUrl(e.Url.Query, "a");
                 switch (act)
                 {
                     #region 播放
