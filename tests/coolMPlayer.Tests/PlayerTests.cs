@@ -175,12 +175,14 @@ namespace coolMPlayer.Tests
             Ui.Do(() => voiceBar.Value = 8);
             Call("btn静音切换_Click", mute, EventArgs.Empty);
             Ui.Click("加速01ToolStripMenuItem"); Ui.Click("加速01ToolStripMenuItem");
+            Func<string[]> runs = () => Mpv.GetLog(false).Split('\n').Where(l => l.Contains(" --wid=")).ToArray();   // mpv's command lines in 播放器日志
+            int before = runs().Length;
             try
             {
                 Drop(Ui.Clip);   // the next file keeps them
-                Assert.True(Playing(Ui.Clip));
+                Assert.True(Ui.WaitFor(() => runs().Length > before) && Playing(Ui.Clip));
                 Assert.True(Ui.Do(() => voiceBar.Value == 8 && Info.Volume == 8 && mute.Tag != null && speed.Value == 1.2m));
-                Assert.Contains(" --volume=8 --mute=yes --speed=1.2 ", Mpv.GetLog(false).Split('\n').Last(l => l.Contains(" --wid=")));   // mpv's command line in 播放器日志
+                Assert.Contains(" --volume=8 --mute=yes --speed=1.2 ", runs().Last());
             }
             finally { Call("btn静音切换_Click", mute, EventArgs.Empty); Ui.Click("原速播放ToolStripMenuItem"); }
         }
