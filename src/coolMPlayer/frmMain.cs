@@ -2398,6 +2398,7 @@ namespace coolMPlayer
             {
                 if ((e.X > this.voiceBar.Left && e.X < this.voiceBar.Right)
                     && (e.Y > this.voiceBar.Top && e.Y < this.voiceBar.Bottom)
+                    || this.btn静音切换.Bounds.Contains(e.Location)   //Mono 里面板的移动可晚于喇叭的进入
                     )
                     this.voiceBar.Show();
                 else

@@ -23,8 +23,11 @@ def en_md5(s):
     return xor((s or "").encode("utf-8"), b"dalsatec").hex()
 
 
-def de_fast(s):  # inverse of Encrypt.EnFast: XOR with "selleria", Base64
-    return xor(base64.b64decode(s, validate=True), b"selleria").decode("utf-8")
+def de_fast(s):  # inverse of Encrypt.EnFast: XOR with "selleria", a check byte, Base64
+    b = base64.b64decode(s, validate=True)
+    if not b or b[-1] != (0x5A + sum(b[:-1])) & 255:
+        raise ValueError("not an EnFast text")
+    return xor(b[:-1], b"selleria").decode("utf-8")
 
 
 def num(s, default=0):

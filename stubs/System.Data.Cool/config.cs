@@ -140,7 +140,7 @@ namespace System.Data.Cool.Coding
     public enum enumJsonFormat { Minimize, Indented }
     public enum enumProp { Text, Visible, Enabled }
 
-    /// <summary> Reversible codings: EnMD5 = XOR with "dalsatec" as lower-case hex, EnFast = XOR with "selleria" as Base64. </summary>
+    /// <summary> Reversible codings: EnMD5 = XOR with "dalsatec" as lower-case hex, EnFast = XOR with "selleria" and a check byte as Base64. </summary>
     public static class Encrypt
     {
         static readonly byte[] K1 = Encoding.UTF8.GetBytes("dalsatec"), K2 = Encoding.UTF8.GetBytes("selleria");
@@ -167,12 +167,20 @@ namespace System.Data.Cool.Coding
             return Encoding.UTF8.GetString(Xor(b, K1));
         }
 
-        public static string EnFast(string s) { return Convert.ToBase64String(Xor(Encoding.UTF8.GetBytes(s ?? string.Empty), K2)); }
+        /// <summary> XOR with "selleria" and a check byte (0x5A plus the sum of the coded bytes), as Base64. </summary>
+        public static string EnFast(string s)
+        {
+            byte[] b = Xor(Encoding.UTF8.GetBytes((s ?? string.Empty) + "\0"), K2);
+            b[b.Length - 1] = 0x5A;
+            for (int i = 0; i < b.Length - 1; i++) b[b.Length - 1] += b[i];
+            return Convert.ToBase64String(b);
+        }
 
         /// <summary> Refuses (FormatException) a text that EnFast didn't make. </summary>
         public static string DeFast(string s)
         {
-            string t = Encoding.UTF8.GetString(Xor(Convert.FromBase64String(s), K2));
+            byte[] b = Convert.FromBase64String(s);
+            string t = b.Length == 0 ? null : Encoding.UTF8.GetString(Xor(b, K2), 0, b.Length - 1);
             if (EnFast(t) != s) throw new FormatException("Not an EnFast text.");
             return t;
         }

@@ -31,8 +31,12 @@ namespace System.Windows.Skins.Forms
             base.OnNodeMouseClick(e);
             ContextMenuStrip menu = e.Node.ContextMenuStrip;
             if (e.Button == MouseButtons.Right && menu != null && !menu.Visible && e.Node.TreeView == this) menu.Show(this, e.Location);
-            if (e.Button == MouseButtons.Left && e.Node.Nodes.Count > 0 && e.X >= ArrowX(e.Node) - 2 && e.X < ArrowX(e.Node) + 12) { e.Node.Toggle(); Invalidate(); }
+            if (e.Button == MouseButtons.Left && e.Node.Nodes.Count > 0 && e.X >= ArrowX(e.Node) - 2 && e.X < ArrowX(e.Node) + 12) e.Node.Toggle();
         }
+
+        /// <summary> The drawn arrow follows every open and close. </summary>
+        protected override void OnAfterExpand(TreeViewEventArgs e) { base.OnAfterExpand(e); Invalidate(); }
+        protected override void OnAfterCollapse(TreeViewEventArgs e) { base.OnAfterCollapse(e); Invalidate(); }
 
         protected override void OnDrawNode(DrawTreeNodeEventArgs e)
         {

@@ -99,13 +99,13 @@ namespace coolMPlayer.Tests
                     Assert.Equal("您的用户标识：lisi_" + pcInfo.HardwareCode, text("txtUserInfo"));
                     post(" ", "qq:12345");
                     Assert.NotNull(Ui.Answer(DialogResult.OK, 10, "亲，要端正态度！"));
-                    post("ok thanks", "qq1");
+                    post("test", "qq1");
                     Assert.Contains("请输入有效的联系方式！", Ui.Answer(DialogResult.OK, 10, "提示"));
-                    post("ok thanks", "qq:12345");   // plain text, shown as it is
-                    Assert.True(Ui.WaitFor(() => Ui.Get<Control>(f, "txtMsgList").Text.Contains("ok thanks")));
+                    post("test", "qq:12345");   // plain text, shown as it is
+                    Assert.True(Ui.WaitFor(() => Ui.Get<Control>(f, "txtMsgList").Text.Contains("test")));
                     Assert.StartsWith("我 ", text("txtMsgList"));
                     string kept = File.ReadAllText(Path.ChangeExtension(server.Data, ".messages.json"));
-                    Assert.Contains("\"u\": \"lisi\"", kept); Assert.Contains("ok thanks", kept); Assert.Contains("qq:12345", kept);
+                    Assert.Contains("\"u\": \"lisi\"", kept); Assert.Contains("test", kept); Assert.Contains("qq:12345", kept);
                     Assert.True(Ui.WaitFor(() => Ui.Get<Control>(f, "txtMsgList").Text.Contains("velvarix 2030-01-01 08:00:00"), 10));
                     Assert.Contains("收到，谢谢反馈", text("txtMsgList"));
                     Ui.Do(() => f.Close());
