@@ -41,7 +41,7 @@ public static class Info
         {
             value = cStatic.GetFullPath(value, false);
             if (File.Exists(value) && value.EndsWith(".exe"))
-                System.Data.Cool.config.currentConfig.appSettingsAddOrUpdate("MplayerExePath", value);
+                System.Data.Cool.config.currentConfig.appSettingsAddOrUpdate("MplayerExePath", mpvExeFullPath = value);
         }
     }
 

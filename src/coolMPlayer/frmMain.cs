@@ -515,8 +515,8 @@ namespace coolMPlayer
             if (ofd.ShowDialog() == DialogResult.OK && File.Exists(ofd.FileName) && ofd.FileName != Info.Url)
             {
                 open(ofd.FileName, false);
-                ofd.Dispose();
             }
+            ofd.Dispose();
         }
 
         private void open(string url, bool onLine)
@@ -590,7 +590,8 @@ namespace coolMPlayer
             else
             {
                 var pt = new KeyValuePair<string, bool>(url, onLine);
-                this.bwPlayer.RunWorkerAsync(pt);//放后台线程执行
+                if (this.bwPlayer.IsBusy) this.nextOpen = pt;//上一个文件还在后台解密：完成后改开这一个
+                else this.bwPlayer.RunWorkerAsync(pt);//放后台线程执行
             }
         }
 
@@ -618,9 +619,16 @@ namespace coolMPlayer
             }
         }
 
+        private KeyValuePair<string, bool> nextOpen;
         private void bwPlayer_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Error != null)
+            if (this.nextOpen.Key != null)
+            {
+                var pt = this.nextOpen;
+                this.nextOpen = default(KeyValuePair<string, bool>);
+                this.bwPlayer.RunWorkerAsync(pt);
+            }
+            else if (e.Error != null)
             {
             }
             else if (e.Cancelled)
@@ -763,7 +771,7 @@ namespace coolMPlayer
             #region 全屏切换…
             try
             {
-                if (this.videoPanel.Visible && !string.IsNullOrEmpty(Info.FileName))
+                if (this.videoPanel.Visible && !string.IsNullOrEmpty(Info.FileName) && (toFull || this.fullScreen != null))
                 {
                     if (toFull && this.fullScreen == null)
                     {

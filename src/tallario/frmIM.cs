@@ -55,6 +55,8 @@ namespace coolMPlayer
             t.Elapsed += new System.Timers.ElapsedEventHandler(t_Elapsed);
 
             t.Start();
+
+            this.FormClosed += delegate { t.Dispose(); };   //关闭窗口后不再向服务器取回复
         }
 
         void t_Elapsed(object sender, ElapsedEventArgs e)

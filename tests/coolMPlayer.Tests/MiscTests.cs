@@ -112,6 +112,14 @@ namespace coolMPlayer.Tests
                     Ui.Click("在线反馈ToolStripMenuItem");   // the contact is kept for this user
                     f = Ui.Do(() => Application.OpenForms.OfType<frmIM>().Single());
                     Assert.Equal("qq:12345", text("txtLink"));
+                    Ui.Do(() => f.Close());   // closed, neither window asks for replies any more
+                    var l = new TcpListener(IPAddress.Loopback, 0); l.Start();
+                    Cfg.appSettingsAddOrUpdate("ServerUrl", "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/bfq.ashx");
+                    string asked = "";
+                    for (var end = DateTime.Now.AddSeconds(8); DateTime.Now < end; Thread.Sleep(100))
+                        while (l.Pending()) using (var c = l.AcceptTcpClient()) { c.ReceiveTimeout = 2000; try { asked += new StreamReader(c.GetStream()).ReadLine(); } catch (IOException) { } }
+                    l.Stop();
+                    Assert.DoesNotContain("act=f&", asked);
                 }
                 finally
                 {

@@ -73,6 +73,8 @@ namespace coolMPlayer.Tests
             Assert.True(Ui.WaitFor(() => F<Label>("labTime").Text == "00:00:02/00:00:05"), "the time label counts up");
             Call("browser_DragFile", F<Control>("browser"), new ExtendedWebBrowser2.DragFileEventArgs(new[] { Ui.Clip }));   // frmMain_DragDrop: Drop
             Assert.True(Playing(Ui.Clip));
+            Ui.Do(() => { Drop(Ui.Clip); Drop(copy); });   // the second while the first is still readied in the background
+            Assert.True(Playing(copy));
         }
 
         [Fact]

@@ -365,6 +365,8 @@ namespace coolMPlayer
                 }
             }
             catch (Exception) { }
+            try { w.Dispose(); } catch (Exception) { }
+            p.Dispose();
         }
 
         private void AppendLog(string line)
@@ -409,6 +411,7 @@ namespace coolMPlayer
                 }
             }
             catch (Exception) { }
+            reader.Dispose();
             Emit(sb.ToString(), isErr, g, ref lastKey);
             if (isErr) return;
             int code = -1;

@@ -384,8 +384,8 @@ namespace coolMPlayer
                         for (int i = 0; i < nameAndValues.Length; i++)
                         {
                             string s = Convert.ToString(nameAndValues[i]), s1;
+                            i++;
                             if (cStatic.IsNullOrWhiteSpace(s)) continue;
-                            else i++;
                             s1 = i < nameAndValues.Length ? Convert.ToString(nameAndValues[i]).Trim() : string.Empty;
                             d[s] = s1;
                         }
@@ -458,7 +458,7 @@ namespace coolMPlayer
             string s = VideoPlayerHelper.GetControlNames(children);
             foreach (Control c in controlList)
             {
-                c.Visible = (s.IndexOf(c.Name) > -1 ? visible : !visible);
+                c.Visible = (("," + s + ",").IndexOf("," + c.Name + ",") > -1 ? visible : !visible);
             }
         }
         
@@ -637,6 +637,7 @@ namespace coolMPlayer
                     c.bgInfoID = this.bgInfoID;
                     c.zhuheTF = this.zhuheTF;
                     c.ChildCount = this.ChildCount;
+                    c.type = this.type;
                 }
                 return c;
             }
