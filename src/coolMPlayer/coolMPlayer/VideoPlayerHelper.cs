@@ -149,7 +149,7 @@ namespace coolMPlayer
         #region ==UI==
         internal static string cssImgPath = AppDomain.CurrentDomain.BaseDirectory.Replace(@"\", "/") + @"template/";
         internal static readonly string htmlVideoList = Properties.Resources.template.Replace(@"<$$cssImgPath$$>", cssImgPath);
-        internal static readonly Uri UriIndex = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"template/elrivio_index.html"));
+        internal static readonly Uri UriIndex = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"template/index.html"));
         internal static string GetHtmlMsg(string msg, bool canBack, string msgType)
         {
             bool withType = !cStatic.IsNullOrWhiteSpace(msgType);
