@@ -12,7 +12,7 @@ using Xunit;
 
 namespace coolMPlayer.Tests
 {
-    /// <summary> Jobs 9 and 10: downloads (xz, cx, sc, 下载所有, 下载 in the player, 下载器) and the encrypted .dalsatec files. </summary>
+    /// <summary> Downloads (xz, cx, sc, 下载所有, 下载 in the player, 下载器) and the encrypted .dalsatec files. </summary>
     public class DownloadTests : IDisposable
     {
         const long Free1 = 50101, Free2 = 50102;       // free videos of class 1001 (free-trial exam 101)

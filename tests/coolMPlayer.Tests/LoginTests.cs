@@ -10,7 +10,7 @@ using Xunit;
 
 namespace coolMPlayer.Tests
 {
-    /// <summary> Job 5: sign-in through frmLogin and frmMain's login code (登录/注销, auto login, offline login, forced logout). </summary>
+    /// <summary> Sign-in through frmLogin and frmMain's login code (登录/注销, auto login, offline login, forced logout). </summary>
     public class LoginTests
     {
         const string Tips = "欢迎使用233网校播放器，本版更新日志：";

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace coolMPlayer.Tests
 {
-    /// <summary> Jobs 2, 3, 13 (files through mpv, player controls, 播放器日志); the rules that turn mpv's output into Info and events. </summary>
+    /// <summary> Files through mpv, player controls and 播放器日志; the rules that turn mpv's output into Info and events. </summary>
     public class PlayerTests : IDisposable
     {
         static MPlayer Mpv => Ui.Get<MPlayer>(Ui.Main, "mpv");
