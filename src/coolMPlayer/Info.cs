@@ -141,9 +141,8 @@ public static class Info
     public static void ResetInfo()
     {
         Info.Prop = new Dictionary<string, string>();
-        double a = 0.0D;
-        Info.TotalLength = a;
-        Info.Duration = a;
+        Info.TotalLength = 0d;
+        Info.Duration = 0d;
         Info.PlayState = PlayStates.Unidentified;
         Info.Volume = System.Data.Cool.config.currentConfig.appSettings<int>("Volume", 67);
         Info.HasVideo = true;

@@ -221,10 +221,10 @@ namespace coolMPlayer
 
             bool isAdm = cStatic.IsAdministrator;
             bool isWriteableTempFolder = cStatic.IsWriteableDirectory(cStatic.TempFolder);
-            bool isWriteableConfiue = config.currentConfig.IsWritable;
-            if (!isAdm && !(isWriteableTempFolder && isWriteableConfiue))
+            bool isWriteableConfig = config.currentConfig.IsWritable;
+            if (!isAdm && !(isWriteableTempFolder && isWriteableConfig))
             {
-                if (DialogResult.OK == MessageBoxEx.Show(string.Format("您的系统安全限制过高，233网校播放器需要以管理员模式运行。\r\n\r\nIsAdmin：{0}\r\n临时目录可写：{1}\r\n配置文件可写：{2}", isAdm, isWriteableTempFolder, isWriteableConfiue), "需要管理员权限！", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, 10)) cStatic.ReStartAsAdmin(true);
+                if (DialogResult.OK == MessageBoxEx.Show(string.Format("您的系统安全限制过高，233网校播放器需要以管理员模式运行。\r\n\r\nIsAdmin：{0}\r\n临时目录可写：{1}\r\n配置文件可写：{2}", isAdm, isWriteableTempFolder, isWriteableConfig), "需要管理员权限！", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, 10)) cStatic.ReStartAsAdmin(true);
                 cStatic.Exit(1256);
             }
             打开URLToolStripMenuItem.Visible = cStatic.isAuthorPC;
@@ -237,7 +237,7 @@ namespace coolMPlayer
                 BackgroundWorker bwLogin = new BackgroundWorker() {WorkerReportsProgress = false, WorkerSupportsCancellation = false};
                 bwLogin.DoWork += (object sender1, DoWorkEventArgs e1) =>
                                     {
-                                        winInvoker.Invoke(this, login, true, true, (double)config.currentConfig.appSettings("autoLoginInterval", 600));
+                                        winInvoker.Invoke(this, login, true, true, config.currentConfig.appSettings("autoLoginInterval", 600));
                                         System.Windows.Forms.Application.DoEvents();
                                     };
                 bwLogin.RunWorkerAsync();
@@ -340,7 +340,7 @@ namespace coolMPlayer
                 const double BottomHeight = 81d;
                 if (wa.Height - BottomHeight < Info.Height * magnification || wa.Width < Info.Width * magnification)
                 {
-                    double vw = ((double)wa.Height - BottomHeight) / (double)(Info.Height);
+                    double vw = (wa.Height - BottomHeight) / Info.Height;
                     double vh = (float)wa.Width / (float)(Info.Width);
                     magnification = vw < vh ? vw : vh;
                 }
@@ -600,8 +600,8 @@ namespace coolMPlayer
             var pt = (KeyValuePair<string, bool>)e.Argument;
             var url = pt.Key;
             var onLine = pt.Value;
-            bool isSameUrl = !VideoPlayerHelper.isSameUrl(Info.Url, url);
-            if (Info.Url != null && isSameUrl)
+            bool isNewUrl = !VideoPlayerHelper.isSameUrl(Info.Url, url);
+            if (Info.Url != null && isNewUrl)
             {
                 Info.PlayState = PlayStates.Ended;
                 jEn.EnLast(true);
@@ -614,7 +614,7 @@ namespace coolMPlayer
             }
             else
             {
-                if (isSameUrl)
+                if (isNewUrl)
                     e.Result = url;
             }
         }
@@ -1359,12 +1359,12 @@ namespace coolMPlayer
                     catch { }
                 }), VideoPlayerHelper.argServer.updCount, 1);
 
-            string md5 = e.Argument == null ? null : Convert.ToString(e.Argument);
-            bool whoAreYou = cStatic.IsNullOrWhiteSpace(md5);
+            string userName = e.Argument == null ? null : Convert.ToString(e.Argument);
+            bool isFreeTrial = cStatic.IsNullOrWhiteSpace(userName);
             string jsonTxtFile = cStatic.GetFullPath("233网校播放器失效订单", false, cStatic.DesktopDirectory, true, ".txt");
-            string jsonUrl = whoAreYou ? cStatic.GetServerUrl("bj&ClassID={0}", 免费体验ToolStripMenuItem.Tag) : cStatic.GetServerUrl("bj&u={0}", Info.LoginToken);
+            string jsonUrl = isFreeTrial ? cStatic.GetServerUrl("bj&ClassID={0}", 免费体验ToolStripMenuItem.Tag) : cStatic.GetServerUrl("bj&u={0}", Info.LoginToken);
 
-            object jo = VideoPlayerHelper.Get_Dic(jsonUrl, whoAreYou ? "free班_" + 免费体验ToolStripMenuItem.Tag : "vip班_" + Info.LoginToken);
+            object jo = VideoPlayerHelper.Get_Dic(jsonUrl, isFreeTrial ? "free班_" + 免费体验ToolStripMenuItem.Tag : "vip班_" + Info.LoginToken);
             if (jo != null && jo is Dictionary<string, object>)
             {
                 var pp = jo as Dictionary<string, object>;
@@ -1400,7 +1400,7 @@ namespace coolMPlayer
                         bj.zhuheTF = cStatic.Parse<int>(p["zhuheTF"]);
 
                         string strDate = bj.yxq.ToString(bj.yxq > cStatic.Now.Date ? ",有效期至yyyy年MM月dd日" : ",yyyy年MM月dd日已过期");
-                        tnBanji = new TreeNode(whoAreYou ? bj.MyClassName : bj.MyClassName + strDate);//各班级名+有效日期
+                        tnBanji = new TreeNode(isFreeTrial ? bj.MyClassName : bj.MyClassName + strDate);//各班级名+有效日期
                         tnBanji.Name = bj.MyClassID.ToString();//myclassid
                         tnBanji.Tag = bj;
                         #region 当班级属于大班的时候，取其下属所有班级
@@ -1424,7 +1424,7 @@ namespace coolMPlayer
                                 bjx.Yearth = cStatic.Parse<int>(pp1["Yearth"], 2013);
                                 bjx.yxq = bj.yxq;
 
-                                tnChild = new TreeNode(whoAreYou ? bjx.MyClassName : bjx.MyClassName + strDate);//各班级名+有效日期
+                                tnChild = new TreeNode(isFreeTrial ? bjx.MyClassName : bjx.MyClassName + strDate);//各班级名+有效日期
                                 tnChild.Name = bjx.MyClassID.ToString();//myclassid
                                 tnChild.Tag = bjx;
 
@@ -1434,7 +1434,7 @@ namespace coolMPlayer
                             }
                         }
                         #endregion
-                        bwTv.ReportProgress((int)(100 * perc / count), new KeyValuePair<string, TreeNode>(md5, tnBanji));//每次迭代报告
+                        bwTv.ReportProgress((int)(100 * perc / count), new KeyValuePair<string, TreeNode>(userName, tnBanji));//每次迭代报告
                         perc++;
                         bj = null;
                     }
@@ -1449,17 +1449,17 @@ namespace coolMPlayer
             this.tvNav.BeginUpdate();
             if (e != null && e.UserState is KeyValuePair<string, TreeNode>)
             {
-                var md5_tn = (KeyValuePair<string, TreeNode>)e.UserState;
-                bool isMd5IsNull = cStatic.IsNullOrWhiteSpace(md5_tn.Key);
+                var user_tn = (KeyValuePair<string, TreeNode>)e.UserState;
+                bool isFreeTrial = cStatic.IsNullOrWhiteSpace(user_tn.Key);
 
                 int perc = e.ProgressPercentage < 0 ? 0 : (e.ProgressPercentage > 100 ? 100 : e.ProgressPercentage);
-                tn233FreeClass.Text = isMd5IsNull ? string.Format("努力加载班级 {0}%...", perc) : string.Format("为【{0}】加载班级 {1}%...", md5_tn.Key, perc);
+                tn233FreeClass.Text = isFreeTrial ? string.Format("努力加载班级 {0}%...", perc) : string.Format("为【{0}】加载班级 {1}%...", user_tn.Key, perc);
 
                 //显示过程
-                if (isMd5IsNull)
-                    tn233FreeClass.Nodes.Add(md5_tn.Value);
+                if (isFreeTrial)
+                    tn233FreeClass.Nodes.Add(user_tn.Value);
                 else
-                    this.tvNav.Nodes.Add(md5_tn.Value);
+                    this.tvNav.Nodes.Add(user_tn.Value);
             }
             this.tvNav.EndUpdate();
         }
@@ -1530,14 +1530,12 @@ namespace coolMPlayer
                 TreeNode ty = y as TreeNode;
                 if (tx.Name == "ksdFreeNodeBy彭正军")
                 {
-                    int i = tx.Text.EndsWith("…") || tx.Text.EndsWith("...") ? -1 : 1;
-                    return i;
+                    return tx.Text.EndsWith("…") || tx.Text.EndsWith("...") ? -1 : 1;
                 }
                 else if
                     (ty.Name == "ksdFreeNodeBy彭正军")
                 {
-                    int i = ty.Text.EndsWith("…")|| ty.Text.EndsWith("...") ? 1 : -1;
-                    return i;
+                    return ty.Text.EndsWith("…")|| ty.Text.EndsWith("...") ? 1 : -1;
                 }
                 else
                 {
@@ -1693,7 +1691,7 @@ namespace coolMPlayer
                         }
                     }
                 }
-                e.Result = File.Exists(htmFullPath) ? htmFullPath : string.Format("该班级视频录制中，请尝试切换老师或年份…");
+                e.Result = File.Exists(htmFullPath) ? htmFullPath : VideoPlayerHelper.const视频录制中;
                 #endregion
             }
         }
@@ -1716,11 +1714,11 @@ namespace coolMPlayer
                     if (sp.Set(dc1))
                     {
                         subject = cStatic.SubStringToLength(sp.isDownLoad ? "<font style=\"color:#f30;\">[已下载]</font>" + sp.Subject : sp.Subject, 52, "...");//标题过长时截断
-                        bool isFreeAble = VideoPlayerHelper.current._仅免费版 && !sp.isFree;
+                        bool isLocked = VideoPlayerHelper.current._仅免费版 && !sp.isFree;
 						#region 视频列表
                         //播放与下载功能响应
-                        sb.AppendFormat("<div class=\"item\"><div title=\"{0}\" class=\"subject\" onclick=\"gL({1},'{2}');\">{3}.{4}</div><div class=\"opt\">", sp.Subject, sp.ID, isFreeAble ? "no" : "bf", sp.Orders, subject);
-                        if (isFreeAble)
+                        sb.AppendFormat("<div class=\"item\"><div title=\"{0}\" class=\"subject\" onclick=\"gL({1},'{2}');\">{3}.{4}</div><div class=\"opt\">", sp.Subject, sp.ID, isLocked ? "no" : "bf", sp.Orders, subject);
+                        if (isLocked)
                         {
                             sb.Append("付费视频");
                         }
@@ -1831,7 +1829,7 @@ namespace coolMPlayer
                         int tID = dr.Get<int>(VideoPlayerHelper.enum班级.tID, 0);
                         long sameMyClassID = dr.Get<int>(VideoPlayerHelper.enum班级.SameMyClassID, 0);
                         long oldClassid = dr.Get<int>(VideoPlayerHelper.enum班级.oldClassid, 0);
-                        string teacher = ((object)dr[VideoPlayerHelper.enum班级.Teacher]).ToString();
+                        string teacher = dr[VideoPlayerHelper.enum班级.Teacher].ToString();
 
                         cbxindex = this.cbxClassVer.Items.Add(string.Format("{0} {1}版", teacher, year));
                         bj = VideoPlayerHelper.current.banji.Copy(true);
@@ -2055,12 +2053,12 @@ namespace coolMPlayer
         {
             if (cStatic.IsOnline && (e == null || MessageBoxEx.Show("清理缓存后：\r\n离线登录功能失效；\r\n\r\n是否仍要清理缓存？\n", "请慎重操作！", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2, 10) == DialogResult.Yes))
             {
-                List<string> m33U = cStatic.GetTempFolderList(false);
-                foreach (string m33Folder in m33U)
+                List<string> tempFolders = cStatic.GetTempFolderList(false);
+                foreach (string tempFolder in tempFolders)
                 {
                     //删除临时目录及其子目录中的缓存文件
-                    cStatic.ForeachFile(m33Folder, File.Delete, SearchOption.AllDirectories,
-                        "*.zj1", "*.json","*.wa", "*.tmp", "*.txt", "*.0", "*.0001.*");
+                    cStatic.ForeachFile(tempFolder, File.Delete, SearchOption.AllDirectories,
+                        VideoPlayerHelper.const缓存后缀x, "*.json","*.wa", "*.tmp", "*.txt", "*.0", "*.0001.*");
                 }
 
                 cStatic.Delete(cStatic.BaseFolder, "VideoList");
@@ -2167,7 +2165,7 @@ namespace coolMPlayer
         private void 关于ToolStripMenuItem_Click(object sender, EventArgs e)
         {
             MessageBoxEx.Show(string.Format("您的版本：{0}",
-                "2015-02-11" + "_" + System.Windows.Forms.Application.ProductVersion +
+                VideoPlayerHelper.当前版本日期 + "_" + System.Windows.Forms.Application.ProductVersion +
                 (!VideoPlayerHelper.hasReg ? " [未注册]" : null)),
                 "233网校播放器 [客服热线：4000-000-000]",
                 15);

@@ -578,8 +578,7 @@ namespace coolMPlayer
                     if (banji != null)
                     {
                         string fn = cStatic.Concat(@"VideoList\", banji.MyClassID, '_', banji.tID, _仅免费版 ? "f" : null, const缓存后缀);
-                        string tmp = cStatic.GetBaseFolderFullPath(fn);
-                        return tmp;
+                        return cStatic.GetBaseFolderFullPath(fn);
                     }
                     return string.Empty;
                 }
