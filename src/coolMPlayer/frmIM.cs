@@ -14,8 +14,6 @@ using System.Collections;
 using System.Collections.Specialized;
 using System.Threading;
 
-using Hashtable = System.Collections.Specialized.StringDictionary;
-
 
 namespace coolMPlayer
 {
@@ -63,13 +61,13 @@ namespace coolMPlayer
         {
             string url = cStatic.GetServerUrl("f&u={0}", Info.LoginToken);
 
-            string srcJosn = cStatic.GetHtmlSrcByUrl(url);
+            string srcJson = cStatic.GetHtmlSrcByUrl(url);
 
-            DateTime dtReply = cStatic.GetValueFromJsonAs<DateTime>(srcJosn, "dtReply", DateTime.MinValue);
+            DateTime dtReply = cStatic.GetValueFromJsonAs<DateTime>(srcJson, "dtReply", DateTime.MinValue);
 
             if (dtReply > DateTime.MinValue && dtReply != this.dtReply)
             {
-                string reply = cStatic.GetValueFromJson(srcJosn, "reply", "");
+                string reply = cStatic.GetValueFromJson(srcJson, "reply", "");
 
                 writeMsgList(true, dtReply, reply);
             }
@@ -117,12 +115,12 @@ namespace coolMPlayer
             {
                 if (this.txtMsg.Text == null || this.txtMsg.Text.Trim().Length < 1)
                 {
-                    MessageBoxEx.Show("暂不支持无字天书哦~~~", "亲，要端正态度！", 2u, 1.0); this.txtMsg.Focus(); return;
+                    MessageBoxEx.Show("暂不支持无字天书哦~~~", "亲，要端正态度！", 2); this.txtMsg.Focus(); return;
                 }
 
                 if (this.txtLink.Text == null || this.txtLink.Text.Length < 5)
                 {
-                    MessageBoxEx.Show("请输入有效的联系方式！", 2u, 1.0); this.txtLink.Focus(); return;
+                    MessageBoxEx.Show("请输入有效的联系方式！", 2); this.txtLink.Focus(); return;
                 }
 
                 if (Info.LoginToken != null)
@@ -132,15 +130,13 @@ namespace coolMPlayer
                 {
                     if (e1 != null && !e1.Cancelled && e1.Error == null)
                     {
-                        string backStr = Encoding.UTF8.GetString(e1.Result);
-
                         writeMsgList(false, DateTime.Now, this.txtMsg.Text);
 
                         this.txtMsg.Clear();
                     }
                     else
                     {
-                        MessageBoxEx.Show("发送失败，请稍后再试！", 3u, 1.0);
+                        MessageBoxEx.Show("发送失败，请稍后再试！", 3);
                     }
 
                     this.btnPost.Enabled = true;
@@ -149,7 +145,7 @@ namespace coolMPlayer
 
                 if (err != null)
                 {
-                    MessageBoxEx.Show(cStatic.GetDeepestExceptionMsg(err, 0), "出错啦：", 0u, 1.0);
+                    MessageBoxEx.Show(cStatic.GetDeepestExceptionMsg(err, 0), "出错啦：");
 
                     this.btnPost.Enabled = true;
                 }
@@ -158,7 +154,7 @@ namespace coolMPlayer
             }
             catch (Exception err)
             {
-                MessageBoxEx.Show(cStatic.GetDeepestExceptionMsg(err,0), "出错啦：", 0u, 1.0);
+                MessageBoxEx.Show(cStatic.GetDeepestExceptionMsg(err,0), "出错啦：");
             }
         }
         protected override void Dispose(bool disposing)

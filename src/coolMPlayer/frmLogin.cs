@@ -8,7 +8,6 @@ using System.Data.Cool.Coding;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Specialized;
-using Hashtable = System.Collections.Specialized.StringDictionary;
 
 namespace coolMPlayer
 {
@@ -27,7 +26,7 @@ namespace coolMPlayer
         {
             InitializeComponent();
 
-            this.autoLogin.Checked = config.currentConfig.appSettings<bool>("autoLogin", false); ;
+            this.autoLogin.Checked = config.currentConfig.appSettings<bool>("autoLogin", false);
             this.txtUid.Text = config.u;
 
             if (autoLogin.Checked)
@@ -40,16 +39,16 @@ namespace coolMPlayer
         {
             if (cStatic.IsNullOrWhiteSpace(txtUid.Text))
             {
-                MessageBoxEx.Show("请指定有效的用户名！", 1u, 1.0);
+                MessageBoxEx.Show("请指定有效的用户名！", 1);
                 txtUid.Focus();
                 return;
             }
 
-            string pwdMd5 = txtPwd.Text.Trim();
+            string pwd = txtPwd.Text.Trim();
 
             string uid = cStatic.ToDBC(txtUid.Text.Trim());
 
-            bool isOk = VideoPlayerHelper.Login(uid, pwdMd5);
+            bool isOk = VideoPlayerHelper.Login(uid, pwd);
 
             if (isOk)
             {

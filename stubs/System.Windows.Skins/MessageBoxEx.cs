@@ -17,7 +17,7 @@ namespace System.Windows.Skins.Forms
         readonly Timer timer;
         int secondsLeft;
 
-        MessageBoxEx(string text, string caption, MessageBoxButtons kind, MessageBoxIcon mbIcon, MessageBoxDefaultButton def, int timeout, double opacity)
+        MessageBoxEx(string text, string caption, MessageBoxButtons kind, MessageBoxIcon mbIcon, MessageBoxDefaultButton def, int timeout)
         {
             Text = caption ?? "";
             FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -26,7 +26,6 @@ namespace System.Windows.Skins.Forms
             StartPosition = FormStartPosition.CenterScreen;
             TopMost = true;
             KeyPreview = true;
-            if (opacity > 0 && opacity < 1) Opacity = opacity;
             icon = IconOf(mbIcon);
 
             int left = icon == null ? 20 : 64, top = CaptionHeight + 18;
@@ -124,9 +123,9 @@ namespace System.Windows.Skins.Forms
         }
 
         /// <summary> Shows the box modally on the calling thread (a thread without a message loop gets the dialog's own) and returns the answer. </summary>
-        static DialogResult ShowBox(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton def, long timeout, double opacity)
+        static DialogResult ShowBox(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton def, long timeout)
         {
-            using (var box = new MessageBoxEx(text, caption, buttons, icon, def, (int)Math.Max(0, Math.Min(timeout, int.MaxValue)), opacity))
+            using (var box = new MessageBoxEx(text, caption, buttons, icon, def, (int)Math.Max(0, Math.Min(timeout, int.MaxValue))))
                 return box.ShowDialog();
         }
 
@@ -135,16 +134,14 @@ namespace System.Windows.Skins.Forms
         const MessageBoxDefaultButton B1 = MessageBoxDefaultButton.Button1;
         const string Tip = "提示";
 
-        public static DialogResult Show(string text) { return ShowBox(text, Tip, OK, None, B1, 0, 1); }
-        public static DialogResult Show(string text, string caption) { return ShowBox(text, caption, OK, None, B1, 0, 1); }
-        public static DialogResult Show(string text, int timeoutSeconds) { return ShowBox(text, Tip, OK, None, B1, timeoutSeconds, 1); }
-        public static DialogResult Show(string text, uint timeoutSeconds, double opacity) { return ShowBox(text, Tip, OK, None, B1, timeoutSeconds, opacity); }
-        public static DialogResult Show(string text, string caption, int timeoutSeconds) { return ShowBox(text, caption, OK, None, B1, timeoutSeconds, 1); }
-        public static DialogResult Show(string text, string caption, uint timeoutSeconds) { return ShowBox(text, caption, OK, None, B1, timeoutSeconds, 1); }
-        public static DialogResult Show(string text, string caption, uint timeoutSeconds, double opacity) { return ShowBox(text, caption, OK, None, B1, timeoutSeconds, opacity); }
-        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) { return ShowBox(text, caption, buttons, icon, B1, 0, 1); }
-        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, int timeoutSeconds) { return ShowBox(text, caption, buttons, icon, B1, timeoutSeconds, 1); }
-        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton) { return ShowBox(text, caption, buttons, icon, defaultButton, 0, 1); }
-        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, int timeoutSeconds) { return ShowBox(text, caption, buttons, icon, defaultButton, timeoutSeconds, 1); }
+        public static DialogResult Show(string text) { return ShowBox(text, Tip, OK, None, B1, 0); }
+        public static DialogResult Show(string text, string caption) { return ShowBox(text, caption, OK, None, B1, 0); }
+        public static DialogResult Show(string text, int timeoutSeconds) { return ShowBox(text, Tip, OK, None, B1, timeoutSeconds); }
+        public static DialogResult Show(string text, string caption, int timeoutSeconds) { return ShowBox(text, caption, OK, None, B1, timeoutSeconds); }
+        public static DialogResult Show(string text, string caption, uint timeoutSeconds) { return ShowBox(text, caption, OK, None, B1, timeoutSeconds); }
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) { return ShowBox(text, caption, buttons, icon, B1, 0); }
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, int timeoutSeconds) { return ShowBox(text, caption, buttons, icon, B1, timeoutSeconds); }
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton) { return ShowBox(text, caption, buttons, icon, defaultButton, 0); }
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton, int timeoutSeconds) { return ShowBox(text, caption, buttons, icon, defaultButton, timeoutSeconds); }
     }
 }
