@@ -209,6 +209,7 @@ namespace coolMPlayer
             ShowInTaskbar = true;
             themeEdit1.Visible = cStatic.isAuthorPC;
             this.cbxPlaySpeed.SelectedIndex = 1;
+            this.voiceBar.Value = config.currentConfig.appSettings<int>("Volume", 67);   //音量条取记录的音量，未播放时关闭也不丢
 
             this.browser.Url = VideoPlayerHelper.UriIndex;
             this.cbxClassVer.SelectedIndex = 0;

@@ -335,6 +335,11 @@ namespace coolMPlayer.Tests
                     Assert.Empty(PlayersOf(p));
                     Assert.Equal("67", copy.Config.appSettings("Volume"));
                     copy.Config.appSettingsAddOrUpdate("Volume", "35");   // as a closing with the volume at 35 leaves it
+                    p = copy.Start(true);   // nothing played: closing keeps the saved volume
+                    X.Close(X.Find(t => t == "233网校播放器"));
+                    X.Keys(X.Find(t => t == "请注意…"), "Tab", "space");
+                    Assert.True(p.WaitForExit(15000));
+                    Assert.Equal("35", copy.Config.appSettings("Volume"));
                     p = copy.Start(true, Ui.Clip);
                     Assert.True(Wait(() => PlayersOf(p).Any(c => c.Contains("--volume=35 "))));
                 }
